@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SurvivalScoreTracker : ScoreTracker
+{
+    public override void Reset()
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class FavesData
+{
+	public string[][] faves;
+	public int[] playcounts;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Pulse : MonoBehaviour {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AddPoint : MonoBehaviour 
+{
+	void Start () 
+    {
+	}
+	
+	void Update () 
+    {
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Stage : MonoBehaviour {
+	public bool hasScreenwrap = true;
+}

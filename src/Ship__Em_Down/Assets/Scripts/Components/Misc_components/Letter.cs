@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Letter : MonoBehaviour
+{
+	public Letter()
+	{
+	}
+
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}
