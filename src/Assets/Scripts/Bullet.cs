@@ -68,7 +68,7 @@ public class Bullet : MonoBehaviour, IPoolableObject {
             statTracker.IncrementStat(playerId, "ShotsLanded");
             statTracker.CalculatePercentageStat(playerId, "Accuracy", "ShotsLanded", "ShotsFired");
         }
-        if (bulletType == C.BulletType.Red) {
+        if (bulletType == C.BulletType.Deadly) {
             statTracker.IncrementStat(playerId, "Wallops");
         }
         if (OnPlayerHit != null) {

@@ -1,7 +1,6 @@
 using InControl;
 using UnityEngine;
 
-using C = GameplayConstants;
 
 public class PlayerConfig : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using C = GameplayConstants;
 
 [Serializable]
 public class PlayerConfigData

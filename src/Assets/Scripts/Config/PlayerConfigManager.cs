@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using InControl;
 
-using C = GameplayConstants;
 
 public class PlayerConfigCache
 {

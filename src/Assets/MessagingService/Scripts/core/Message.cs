@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class Message
 {
-	public Message (GameObject s, String n, String v)
+	public Message (GameObject s, String n, String v = "")
 	{
 		MessageSource = s;
 		MessageName = n;

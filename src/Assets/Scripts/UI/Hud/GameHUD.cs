@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using C = Constants;
 
 /// <summary>
 /// Handles global HUD elements, such as drop in prompts, and contains the PlayerHUD

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// MainMenuScene: the menus reached after the splash screen.
+public static class MainMenuScene {
+	public static void Build() {
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+// The start: loads the first scene and runs the frame loop, reading one command a line from standard input:
+//   KEY [SECONDS]  hold that KeyCode (one frame when no time is given)
+//   wait SECONDS   run frames
+//   look           print the name and text of every active text mesh
+public static class Program {
+	public static int Main(string[] args) {
+		Engine.SceneLoading += name => Console.WriteLine("[scene] " + name);
+		Scenes.Start();
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) {
+			Run(line.Trim());
+		}
+		return 0;
+	}
+
+	public static void Run(string line) {
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) {
+			return;
+		}
+		float seconds = words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 0f;
+		KeyCode key;
+		if (words[0] == "wait") {
+			Engine.Run(seconds);
+		} else if (words[0] == "look") {
+			foreach (tk2dTextMesh mesh in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()) {
+				if (mesh.gameObject.activeInHierarchy) {
+					Console.WriteLine(mesh.name + ": " + mesh.text);
+				}
+			}
+		} else if (Enum.TryParse(words[0], true, out key)) {
+			Input.SetKey(key, true);
+			if (seconds > 0f) {
+				Engine.Run(seconds);
+			} else {
+				Engine.Step();
+			}
+			Input.SetKey(key, false);
+		} else {
+			Console.WriteLine("unknown command: " + line);
+		}
+	}
+}

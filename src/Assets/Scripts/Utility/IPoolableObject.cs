@@ -1,0 +1,5 @@
+public interface IPoolableObject {
+	bool IsActive { get; }
+	int PoolId { get; set; }
+	void Deactivate();
+}

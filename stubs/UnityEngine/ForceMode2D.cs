@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.ForceMode2D (Unity can't be had here): how Rigidbody2D.AddForce applies a force.
+namespace UnityEngine {
+	public enum ForceMode2D {
+		Force = 0,
+		Impulse = 1
+	}
+}
