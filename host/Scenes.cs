@@ -5,6 +5,7 @@ public static class Scenes {
 	public const string First = SplashScene.Name;
 
 	public static void Register() {
+		Assets.Register();
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene("MainMenuScene", MainMenuScene.Build);
 	}
