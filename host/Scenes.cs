@@ -1,13 +1,19 @@
 using UnityEngine;
 
-// Registers a builder for each scene the game loads, and the prefabs it asks Resources for.
+// Registers a builder for each scene the game loads, and the prefabs and assets it asks Resources for.
 public static class Scenes {
 	public const string First = SplashScene.Name;
 
 	public static void Register() {
 		Assets.Register();
+		Prefabs.Register();
 		Engine.RegisterScene(SplashScene.Name, SplashScene.Build);
 		Engine.RegisterScene("MainMenuScene", MainMenuScene.Build);
+		Engine.RegisterScene("WaitingRoomScene", WaitingRoomScene.Build);
+		Engine.RegisterScene("GameScene", GameScene.Build);
+		MainMenuScene.Register();
+		WaitingRoomScene.Register();
+		GameScene.Register();
 	}
 
 	// Starts a fresh run from the given scene, as the host does at start.
