@@ -7,7 +7,7 @@ public class ManageGameRules : MonoBehaviour {
 	{
 		GameObject game = GameObject.Find("Game");
 		if (game != null) {
-			gameState = GetComponent<SelectGameStateManager>().GetSelectedStateManager();
+			gameState = game.GetComponent<SelectGameStateManager>().GetSelectedStateManager();
 		}
 	}
 
@@ -32,7 +32,7 @@ public class ManageGameRules : MonoBehaviour {
 	}
 
 	public void Reset() {
-		transform.FindChild("HolePool").gameObject.SetActive(true);
+		transform.FindChild("HolePool").gameObject.SetActive(false);
 	}
 
 	public void EnableActiveRules() {

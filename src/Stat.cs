@@ -33,7 +33,7 @@ public class Stat : MonoBehaviour
 	/// <summary>
 	/// Default to hide the badge icon
 	/// </summary>
-	private void OnEnable()
+	private void OnDisable()
 	{
 		if(badgeIcon != null)
 		{

@@ -112,5 +112,6 @@ public class CustomMenu : Menu {
 			playerSounds.PlaySound(playerIndex);
 		}
 		ruleToggleReset.Reset();
+		GetComponentInChildren<UnpossiblePrompt>().Refresh();
 	}
 }

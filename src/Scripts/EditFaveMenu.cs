@@ -153,6 +153,7 @@ public class EditFaveMenu : Menu {
 	private void Reset(int playerIndex) {
 		PlaySound(playerIndex);
 		ruleToggleReset.Reset();
+		unpossiblePrompt.Refresh();
 	}
 
 	private void PlaySound(int playerIndex) {

@@ -20,6 +20,7 @@ public class MainMenuOption : BasicMenuOption {
 
 	public override void Focus() {
 		base.Focus();
+		if(title == null) return;
 		Color titleColor = title.color;
 		titleColor.a = sprite.color.a;
 		title.color = titleColor;
@@ -43,6 +44,7 @@ public class MainMenuOption : BasicMenuOption {
 
 	public override void Unfocus() {
 		base.Unfocus();
+		if(title == null) return;
 		Color titleColor = title.color;
 		titleColor.a = sprite.color.a;
 		title.color = titleColor;

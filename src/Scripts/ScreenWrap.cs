@@ -317,6 +317,7 @@ public class ScreenWrap : MonoBehaviour
         for (int i = 0; i < dummyPlayers.Length; i++)
         {
             dummyPlayers[i].GetComponent<DummyCollision>().enabled = true;
+            dummyPlayers[i].GetComponent<PolygonCollider2D>().enabled = true;
         }
     }
 }

@@ -212,6 +212,7 @@ public class CreateReflectorWall : MonoBehaviour
 			reflector.OnCancelledSpawn += HandleSpawnCancel;
 			
 			reflector.OnLifebarTransitionIn += HandleLifebarTransition;
+			reflector.OnReflectorWallDepleted -= HandleLifebarDepleted;
 			reflector.OnReflectorWallDepleted += HandleLifebarDepleted;
 			
 			gameState.CurrentGameMode.OnRoundOver += reflector.ForceDespawn;

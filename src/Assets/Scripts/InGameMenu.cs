@@ -23,6 +23,9 @@ public class InGameMenu : MonoBehaviour {
 	// Hide by itself this long after being shown (0: stay until input or Hide)
 	[SerializeField]
 	private float showDuration = 0f;
+	// Left active in the scene so its contents wake with it, then hidden at Start until shown
+	[SerializeField]
+	private bool hideOnStart = false;
 
 	private TransitionManager activeTransitionManager;
 	private InGameMenuState state = InGameMenuState.Hidden;
@@ -30,6 +33,12 @@ public class InGameMenu : MonoBehaviour {
 
 	protected virtual void Awake() {
 		activeTransitionManager = GetComponent<TransitionManager>();
+	}
+
+	private void Start() {
+		if (hideOnStart && state == InGameMenuState.Hidden) {
+			gameObject.SetActive(false);
+		}
 	}
 
 	private void Update() {

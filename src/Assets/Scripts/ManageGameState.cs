@@ -166,6 +166,7 @@ public class ManageGameState : MonoBehaviour {
 			gameData.ResetForMatch();
 			statTracker.Reset();
 			ConfigMatch();
+			if(backgrounds != null) {backgrounds.ChooseBackground();}
 			matchIntro.Show();
 		
 			break;
@@ -195,6 +196,7 @@ public class ManageGameState : MonoBehaviour {
 			if(OnMatchEnd != null) {OnMatchEnd();}
 
 			CleanupMatch();
+			statTracker.DistributeBadges();
 			unlockManager.IncrementGamesPlayed();
 			gameData.IncrementMatchesPlayed();
 			achievements.OnMatchEnded();
@@ -416,7 +418,7 @@ public class ManageGameState : MonoBehaviour {
 			int num = -1;
 			do {
 				num = sectorBag.Next();
-			}while(!unlockManager.IsSectorUnlocked(num));
+			}while(num > 0 && !unlockManager.IsSectorUnlocked(num));
 			sector = sectors.GetChild(num);
 		} else {
 			sector = sectors.GetChild(gameData.SectorNumber);

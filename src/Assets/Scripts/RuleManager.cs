@@ -164,7 +164,7 @@ public class RuleManager : Singleton<RuleManager>
 		chaosCoreRuleBag.Add(GetRuleBySignal("stealth"),1);
 		if(unlockManager.IsRuleUnlocked("reflectors"))
 			chaosCoreRuleBag.Add(GetRuleBySignal("reflectors"),1);
-		if(unlockManager.IsRuleUnlocked("stickyLines"))
+		if(unlockManager.IsRuleUnlocked("sticky lines"))
 			chaosCoreRuleBag.Add(GetRuleBySignal("sticky lines"),1);
 		
 	}
@@ -418,7 +418,7 @@ public class RuleManager : Singleton<RuleManager>
     
     public List<RuleData> GetPresetRuleset(int index)
     {
-		if(index < 0 || index > ruleContainer.NumPresets)
+		if(index < 0 || index >= ruleContainer.NumPresets)
 			return null;
 			
 		List<RuleRef> refs = ruleContainer.presetData[index].RuleRefs;
@@ -602,7 +602,7 @@ public class RuleManager : Singleton<RuleManager>
 			weightKeys.Add(entry.Key);
 		}
 		
-		ruleset.Add(chaosCoreRuleBag.Next());
+		ruleset.Add(coreRule);
 		
 		for(int i = 0; i < deps.Count; i++)
 			ruleset.Add(deps[i]);
@@ -633,7 +633,7 @@ public class RuleManager : Singleton<RuleManager>
 				float songSelector = UnityEngine.Random.Range((float)1, (float)100);
 				if(songSelector < 50.0f)
 				{
-					ruleset.Add (GetRuleBySignal ("zoom walls"));
+					if(!ruleset.Contains(GetRuleBySignal("zoom walls"))) ruleset.Add (GetRuleBySignal ("zoom walls"));
 				}
 				else
 				{
@@ -667,7 +667,7 @@ public class RuleManager : Singleton<RuleManager>
 				}
 			}
 			
-			if(unlockManager.IsRuleUnlocked(chosenRule.Signal))
+			if(!chosenRule.Locked || unlockManager.IsRuleUnlocked(chosenRule.Signal))
 			{
 				if(!ruleset.Contains(chosenRule) && !exclusions.Contains(chosenRule))
 				{
@@ -721,7 +721,7 @@ public class RuleManager : Singleton<RuleManager>
 				else
 					return GetRuleBySignal("bounce bullet");
 			
-			case "stickyLines":
+			case "sticky lines":
 				if(seed < 50)
 					return GetRuleBySignal("bounce bullet");
 				else
@@ -771,7 +771,7 @@ public class RuleManager : Singleton<RuleManager>
 				else
 					return GetRuleBySignal("deadly walls");
 			
-			case "stickyLines":
+			case "sticky lines":
 				if(seed < 50)
 					return GetRuleBySignal("bounce walls");
 				else
@@ -832,7 +832,7 @@ public class RuleManager : Singleton<RuleManager>
 				else
 					return GetRuleBySignal("naked");
 			
-			case "stickyLines":
+			case "sticky lines":
 				//add shield, naked 
 				if(seed < 75)
 					return GetRuleBySignal("shielded");
@@ -919,7 +919,7 @@ public class RuleManager : Singleton<RuleManager>
 			for(int i = 0; i < fullList.Count; i++)
 			{
 				
-				if(fullList[i].Locked)
+				if(fullList[i].Locked && !unlockManager.IsRuleUnlocked(fullList[i].Signal))
 				{
 					fullList.RemoveAt(i);
 					i--;	
@@ -1002,7 +1002,7 @@ public class RuleManager : Singleton<RuleManager>
             // Pick which one we are going for
             do
             {
-                explored = UnityEngine.Random.Range(1, totalWeight);
+                explored = UnityEngine.Random.Range(1, totalWeight + 1);
                 for (int ri = 0; ri < numRules; ri++)
                 {
                     if (explored <= ruleIndication[ri])
@@ -1039,7 +1039,7 @@ public class RuleManager : Singleton<RuleManager>
                 ruleGroupIndication[ri] = totalWeight;
             }
 
-            int explored = UnityEngine.Random.Range(1, totalWeight);
+            int explored = UnityEngine.Random.Range(1, totalWeight + 1);
             int groupIndex = -1;
 
             // Pick a rule group

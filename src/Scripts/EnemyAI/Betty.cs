@@ -156,11 +156,14 @@ public class Betty : MonoBehaviour {
     for(int i = 0; i < players.Length; i++) {
       if(players[i].gameObject.activeInHierarchy) {
         players[i].GetComponentInChildren<ShootBullet>().OnShotInitiated -= Wake;
+        players[i].GetComponentInChildren<ShootBullet>().OnShotInitiated -= TryToFindBullet;
+        players[i].GetComponentInChildren<ShootBullet>().OnBulletSpawn -= HandleBulletSpawn;
         players[i].GetComponentInChildren<PlayerDeath>().OnPlayerDeath -= CheckForTargetDeath;
       }
     }
     state = State.None;
     gameState.OnGameModeChanged -= RefreshEventSubscriptions;
+    sight.OnNewClosestVisiblePlayer -= HandleNewTarget;
     if(Singleton<PauseManager>.Instance != null) {
       Singleton<PauseManager>.Instance.OnPause -= HandlePause;
       Singleton<PauseManager>.Instance.OnResume -= HandleResume;

@@ -71,6 +71,12 @@ public class HandleBulletHit : MonoBehaviour
 		break;
 		case C.BulletCollisionResponse.Die:
 		default:
+			// a visible ship going down is a landed shot and a wallop for the shooter (Bullet raises OnPlayerHit → ShootBullet.OnWallop)
+			Bullet b = bullet.GetComponent<Bullet>();
+			if (b != null && b.OriginalPlayer != null && playerDeath.GetComponent<Renderer>().enabled)
+			{
+				b.HandlePlayerHit();
+			}
 			playerDeath.KillByBullet(direction);
 		break;
 		}

@@ -19,7 +19,7 @@ public class HidePlayer : MonoBehaviour
 		GetComponent<FallIntoHole>().OnFallComplete += Hide;
 	}
 
-	void OnDisbable ()
+	void OnDisable ()
 	{
 		GetComponent<PlayerDeath>().OnPlayerDeath -= Hide;
 		GetComponent<PlayerDeath>().OnPlayerClear -= Hide;

@@ -94,6 +94,7 @@ public class MakeVisibleOnShot : MonoBehaviour
 			GetComponentInParent<PlayerCollision>().OnCloneHit -= ShowAsShooter;
 			GetComponentInParent<PlayerCollision>().OnPlayerHit -= ShowAsShooter;
 		}
+		GetComponentInParent<HandleBulletHit>().OnKnockback -= HandleBulletKnockback;
 	}
 	#endregion
 

@@ -37,6 +37,7 @@ public class ManagePlayerTrail : MonoBehaviour
 		tr.transform.parent = transform;
 		tr.transform.localPosition = trail.transform.position;
 		tr.name = "Trail";
+		tr.GetComponent<MatchPlayerAlpha>().RefreshParentSprite();
 	}
 	
 	public void DestroyTrail ()

@@ -34,7 +34,7 @@ public class MatchWinnerMessage : ListenerBehaviour {
 	private void UpdateWinningPlayerName() {
 		GameData gameData = Singleton<GameData>.Instance;
 
-		string text = winText.text;
+		string text = flavourText ? C.WinFlavourText[Random.Range(0, C.WinFlavourText.Length)] : winText.text;
 		string replace = gameData.WinnerName;
 
 		text = text.Replace("%player", replace);

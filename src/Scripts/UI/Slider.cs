@@ -41,7 +41,7 @@ public class Slider : MonoBehaviour {
     sliderButton = transform.GetComponentInChildren<SliderButton>();
     sliderButton.MaxX = bar.GetComponentInChildren<tk2dSprite>().GetBounds().size.x;
 
-    InitialValue = minValue;
+    InitialValue = minValue / maxValue;
   }
 
   private void Start() {

@@ -292,6 +292,7 @@ public class PlayerConfigManager : Singleton<PlayerConfigManager>
                 cache.RestoreDefaults();
             }
 
+            MapConfigCacheAcrossDeviceStyles(config.PlayerId);
             config.AimStyle = cache.aimStyle;
             config.ClassicAimLVector = cache.classicAimVectorL;
             config.ClassicAimRVector = cache.classicAimVectorR;
@@ -305,8 +306,6 @@ public class PlayerConfigManager : Singleton<PlayerConfigManager>
             config.Menu1 = cache.inputControlTypes[(int)C.InputActions.Menu1];
             config.Menu2 = cache.inputControlTypes[(int)C.InputActions.Menu2];
             config.Pause = cache.inputControlTypes[(int)C.InputActions.Pause];
-
-            MapConfigCacheAcrossDeviceStyles(config.PlayerId);
         }
     }
 

@@ -76,7 +76,7 @@ public abstract class Yoyo : MonoBehaviour
             elapsed += Time.deltaTime;
         }
 
-        carryOver = enterDuration - elapsed;
+        carryOver = elapsed - enterDuration;
 
         state = State.Holding;
         StartCoroutine(QueueStateSwitch(State.SwitchToExit));
@@ -93,7 +93,7 @@ public abstract class Yoyo : MonoBehaviour
             elapsed += Time.deltaTime;
         }
 
-        carryOver = exitDuration - elapsed;
+        carryOver = elapsed - exitDuration;
 
         state = State.Holding;
         StartCoroutine(QueueStateSwitch(State.SwitchToEnter));

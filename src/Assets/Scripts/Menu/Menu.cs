@@ -136,6 +136,7 @@ public class Menu : ListenerBehaviour
 			MenuOptionManager	menuOptionManager = menuOptions.GetComponent<MenuOptionManager>();
 			if( menuOptionManager != null )
 			{
+				menuOptionManager.OnNewControllingPlayer -= HandleNewControllingPlayer;
 			}
 			MenuOptionManager2D	menuOptionManager2D = menuOptions.GetComponent<MenuOptionManager2D>();
 			if( menuOptionManager2D != null )

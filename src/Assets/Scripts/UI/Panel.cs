@@ -419,7 +419,7 @@ public class Panel : ListenerBehaviour {
 	}
 
 	public void UpdateControllingPlayer (int controllingPlayer) {
-		panelMenu.UpdateControllingPlayer(controllingPlayer);
+		if (panelMenu != null) panelMenu.UpdateControllingPlayer(controllingPlayer);
 	}
 
 	public float FocusOffsetX {

@@ -15,9 +15,9 @@ public class PartyMenu : Menu {
 
 	public void HandleMessage (Message m) {
 		if (m.MessageName == "StartPartyGame") {
-			Singleton<GameData>.Instance.RoundsToWin	= (int) pointSlider.SliderValue;
-			Singleton<GameData>.Instance.TimeLimit 		= timeSlider.SliderValue * 60f;
-			Singleton<GameData>.Instance.Respawns 		= (int) respawnSlider.SliderValue;
+			Singleton<GameData>.Instance.RoundsToWin	= (int) pointSlider.GetComponentInChildren<Slider>(true).CurrentValue;
+			Singleton<GameData>.Instance.TimeLimit 		= timeSlider.GetComponentInChildren<Slider>(true).CurrentValue * 60f;
+			Singleton<GameData>.Instance.Respawns 		= (int) respawnSlider.GetComponentInChildren<Slider>(true).CurrentValue;
 		}
 	}
 

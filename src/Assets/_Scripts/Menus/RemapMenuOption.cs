@@ -426,10 +426,6 @@ public class RemapMenuOption : BasicMenuOption {
         }
 
         if (updated) {
-            if (OnMappingWithJoystickUpdated != null) {
-                OnMappingWithJoystickUpdated(oldType, controlType, joystickVector);
-            }
-
             isMapping = false;
             buttonIcon.RefreshIcon();
             if (isNil) {

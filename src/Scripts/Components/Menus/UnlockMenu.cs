@@ -113,6 +113,8 @@ public class UnlockMenu : InGameMenu
 	
 	protected override void FinishShowing()
 	{
+		if (unlockState != UnlockMenuState.ShowBox) { return; }
+		unlockState = UnlockMenuState.BoxShake;
 		mysteryBox.StartShake();
 		drumrollSource.Play();
 		drumrollFade.StartFadeIn("Drumroll");

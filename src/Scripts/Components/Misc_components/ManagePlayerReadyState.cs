@@ -71,7 +71,7 @@ public class ManagePlayerReadyState : MessageBehaviour
 					}
 				}
 				
-				if (device.GetControl(action1).WasPressed)
+				if (state == ReadyState.Idle && device.GetControl(action1).WasPressed)
 				{
 					ReadyPlayer();
 				}

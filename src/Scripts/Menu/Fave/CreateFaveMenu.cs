@@ -166,5 +166,6 @@ public class CreateFaveMenu : Menu {
     void Reset(int playerIndex) {
         PlaySound(playerIndex);
         ruleToggleReset.Reset();
+        GetComponentInChildren<UnpossiblePrompt>().Refresh();
     }
 }

@@ -52,6 +52,19 @@ public class OptionsMenu : Menu
 		base.OnEnable();
 	}
 
+	protected override void OnDisable()
+	{
+		musicVolSlider.OnSliderUpdated -= RefreshMusicVol;
+		sfxVolSlider.OnSliderUpdated -= RefreshSFXVol;
+		resolutionCarousel.OnCarouselUpdated -= RefreshScreenResolution;
+		fullscreenToggle.OnToggleOn -= ToggleFullscreen;
+		fullscreenToggle.OnToggleOff -= ToggleFullscreen;
+		vsyncToggle.OnToggleOn -= ToggleVSync;
+		vsyncToggle.OnToggleOff -= ToggleVSync;
+		clearDataMenuOption.OnPlayerSelect -= ShowClearDataPopup;
+		base.OnDisable();
+	}
+
 	private void ToggleFullscreen()
 	{
 		Screen.fullScreen = fullscreenToggle.IsToggledOn;

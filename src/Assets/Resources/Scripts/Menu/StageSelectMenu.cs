@@ -27,6 +27,7 @@ public class StageSelectMenu : Menu
 	protected override void OnDisable()
 	{
 		carousel.OnSecretSelect -= HandleSecretSelect;
+		base.OnDisable();
 	}
 
 	public override void TransitionIn()

@@ -33,7 +33,7 @@ public class ShowNotification : MonoBehaviour
         move.OnMoveFinish += FinishShowing;
     }
 
-    private void OnDisble()
+    private void OnDisable()
     {
         move.OnMoveFinish -= FinishShowing;
     }

@@ -280,6 +280,7 @@ public class ShootBullet : MonoBehaviour
 		}
 
 		bulletSpawn.Reset();
+		if(OnShotCancel != null) { OnShotCancel(); }
 	}
 
 	private void Shoot()
@@ -296,6 +297,8 @@ public class ShootBullet : MonoBehaviour
 		RegisterBullet(bullet);
 		bullet.Init(transform.up, bulletType, playerThrust.Velocity.magnitude);
 		bullet.RegisterEvents(holeSpawner);
+		bullet.OnPlayerHit = NotifyWallop;
+		if(OnBulletSpawn != null) { OnBulletSpawn(bullet); }
 		playerThrust.AddForce(kickback);
 		TrackShotsFired();
 		NotifyShotFired();
@@ -465,6 +468,11 @@ public class ShootBullet : MonoBehaviour
 		{
 			OnShotInitiated(playerData.PlayerID);
 		}
+	}
+
+	private void NotifyWallop()
+	{
+		if(OnWallop != null) { OnWallop(); }
 	}
 
 	private void TrackShotsFired()

@@ -29,6 +29,8 @@ public class ShotCharge : MonoBehaviour
 		colorDelay = stretchDelay + wobbleDelay;
 		scaleScript = GetComponent<Scale>();
 		colorScript = GetComponent<ChangeColor>();
+		playerDeath = GetComponent<PlayerDeath>();
+		holeFall = GetComponent<FallIntoHole>();
 		originalColor = GetComponent<tk2dSprite>().color;
 	}
 

@@ -24,7 +24,7 @@ public class ConstantFade : MonoBehaviour {
 		if(this.gameState != null){ 
 			this.gameState.OnGameModeChanged += this.RefreshEventSubscriptions;
 
-			if(this.gameState != null) {
+			if(this.gameState.CurrentGameMode != null) {
 				this.gameState.CurrentGameMode.OnRoundStart += this.Activate;
 				this.gameState.CurrentGameMode.OnRoundWon += this.GradualDeactivate;
 				this.gameState.CurrentGameMode.OnEarlyMatchEnding += this.Deactivate;
@@ -42,7 +42,7 @@ public class ConstantFade : MonoBehaviour {
 		if(this.gameState != null) {
 			this.gameState.OnGameModeChanged -= this.RefreshEventSubscriptions;
 
-			if(this.gameState != null) {
+			if(this.gameState.CurrentGameMode != null) {
 				this.gameState.CurrentGameMode.OnRoundStart -= this.Activate;
 				this.gameState.CurrentGameMode.OnRoundWon -= this.GradualDeactivate;
 				this.gameState.CurrentGameMode.OnEarlyMatchEnding -= this.Deactivate;

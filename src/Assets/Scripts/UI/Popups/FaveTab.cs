@@ -53,6 +53,7 @@ public class FaveTab : PopupTab {
 	
 	protected virtual void OnDisable() {
 		this.OnSelect -= this.ShowPanel;
+		this.faveTabListener.OnFaveSelected -= this.HandleFaveSelected;
 	}
 
 	private void Update() {

@@ -87,7 +87,7 @@ public class PopupOption : MessageBehaviour {
 				this.Select();
 			}
 			else {
-				if (this.device.GetControl(this.configManager.GetInputControlType(this.playerId, C.InputActions.Back))) {
+				if (this.device.GetControl(this.configManager.GetInputControlType(this.playerId, C.InputActions.Back)).WasPressed) {
 					if (this.OnCancel != null) {
 						this.OnCancel();
 					}

@@ -9,6 +9,7 @@ public class PlayerStandings : ListenerBehaviour {
 
 	void Awake() {
 		matchCounter = GameObject.Find("MatchCounter");
+		gameDivider = FindObjectOfType<GameDivider>();
 	}
 	protected override void OnStart() {
 		transition = GetComponent<TransitionManager>();

@@ -108,6 +108,7 @@ public class StatTracker : Singleton<StatTracker> {
   /// </summary>
 	private int GetPlayerWithHighest( string statName ) {
 		int playerId = -1;								// If one player had highest value, this would be ID
+		bool tied = false;
 		
 		int highestId = -1;		// Track which player has the highest of statName
 		do {
@@ -127,9 +128,8 @@ public class StatTracker : Singleton<StatTracker> {
 			}
 
 			// Assign return value to highest ID if stats aren't equal
-			if ( highestStatValue != checkStatValue ) {
-				playerId = highestId;
-			}
+			tied = highestStatValue == checkStatValue || ( tied && highestStatValue > checkStatValue );
+			playerId = tied ? -1 : highestId;
 		}
 
 		return playerId;
@@ -140,6 +140,7 @@ public class StatTracker : Singleton<StatTracker> {
   /// </summary>
 	private int GetPlayerWithLowest( string statName ) {
 		int playerId = -1;							// If one player had lowest value, this would be ID
+		bool tied = false;
 		
 		int lowestId = -1;						// Track which player has the lowest of statName
 		do {
@@ -159,9 +160,8 @@ public class StatTracker : Singleton<StatTracker> {
 			}
 
 			// Assign return value to lowest ID if stats aren't equal
-			if ( lowestStatValue != checkStatValue ) {
-				playerId = lowestId;
-			}
+			tied = lowestStatValue == checkStatValue || ( tied && lowestStatValue < checkStatValue );
+			playerId = tied ? -1 : lowestId;
 		}
 
 		return playerId;
@@ -210,6 +210,7 @@ public class StatTracker : Singleton<StatTracker> {
 			}
 
 			// If player still has no stat for badge, skip this player
+			badges[i] = null;
 			if ( statName == string.Empty ) { continue; }
 			
 			// Use the badge manager to unlock a random badge

@@ -385,7 +385,7 @@ public class UnlockManager : Singleton<UnlockManager> {
 						}
 						else {
 							ruleUnlocks[data.ruleUnlocks[i]] = false;
-							ruleNotifications[data.ruleUnlocks[i]] = data.ruleUnlockNotifications[i];
+							ruleNotifications[data.ruleUnlocks[i]] = true;
 						}
 					}
 					else {
@@ -404,7 +404,7 @@ public class UnlockManager : Singleton<UnlockManager> {
 			if ( data.sectorUnlocks != null ) {
 				for ( int i = 0; i < data.sectorUnlocks.Length; i++ ) {
 					if ( sectorUnlocks.ContainsKey( data.sectorUnlocks[i] ) ) {
-						if ( i < data.sectorUnlocks.Length ) {
+						if ( i < data.sectorUnlockStates.Length ) {
 							sectorUnlocks[data.sectorUnlocks[i]] = data.sectorUnlockStates[i];
 						}
 						else {

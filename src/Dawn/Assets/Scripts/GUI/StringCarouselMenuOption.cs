@@ -116,10 +116,10 @@ public class StringCarouselMenuOption : BasicMenuOption
     }
 
     
-    public virtual void Deactivate()
+    public override void Deactivate()
     {
         this.carousel.Deactivate();
-        base.Activate();
+        base.Deactivate();
     }
     #endregion
 

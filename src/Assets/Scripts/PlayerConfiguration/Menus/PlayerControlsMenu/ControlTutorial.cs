@@ -79,12 +79,27 @@ public class ControlTutorial : MonoBehaviour {
 			HandleAimStyleChanged();
 		}
 	}
+
+	private void OnDisable() {
+		if(playerConfig != null) {
+			playerConfig.OnAimStyleChanged -= HandleAimStyleChanged;
+			playerConfig.OnThrustChanged -= HandleThrustChanged;
+			playerConfig.OnShootChanged -= HandleShootChanged;
+			playerConfig.OnMenu2Changed -= HandleMisc2Changed;
+			playerConfig.OnModernAimChanged -= HandleModernAimChanged;
+			playerConfig.OnClassicAimLChanged -= HandleClassicAimLChanged;
+			playerConfig.OnClassicAimVectorLChanged -= HandleClassicAimLChanged;
+			playerConfig.OnClassicAimRChanged -= HandleClassicAimRChanged;
+			playerConfig.OnClassicAimVectorRChanged -= HandleClassicAimRChanged;
+		}
+	}
 	#endregion
 
 	#region Update Loop
 	private void Update() {
 		if(playerId != -1) {
 			InputDevice device = Singleton<DeviceManager>.Instance.GetDevice(playerId);
+			if(device == null) { return; }
 			if(device.DeviceClass == InputDeviceClass.Keyboard) {
 				if(aimStyleContainer.activeInHierarchy) {
 					aimStyleContainer.SetActive(false);

@@ -12,6 +12,7 @@ public class CheckForIndirectKill : MonoBehaviour {
 		get { return this.hitBy; }
 		set { 
 			this.hitBy = value; 
+			this.StopCoroutine("ExpireHitBy");
 			this.StartCoroutine("ExpireHitBy");
 		}
 	}

@@ -61,7 +61,7 @@ public class PointsBarManager : ListenerBehaviour
 		List<KeyValuePair<int, int>> ranks = Singleton<GameData>.Instance.PlayerRanks;
 		for (int i = 0; i < ranks.Count; ++i)
 		{
-			playerBars[i].Value = (Singleton<GameData>.Instance.NumPlayers - ranks[i].Value + 1) / Singleton<GameData>.Instance.NumPlayers;
+			playerBars[ranks[i].Key].Value = (float)(Singleton<GameData>.Instance.NumPlayers - ranks[i].Value + 1) / Singleton<GameData>.Instance.NumPlayers;
 		}
 	}
 	

@@ -63,6 +63,7 @@ public class ReadyUp : ListenerBehaviour
 		listeners.Add(new Listener("PlayerDropOut", gameObject, "HandleMessage"));
 		listeners.Add(new Listener("PlayerRejoin", gameObject, "HandleMessage"));
 		listeners.Add(new Listener("ShipRotated", gameObject, "HandleMessage"));
+		listeners.Add(new Listener("AllTransitionsComplete", gameObject, "HandleMessage"));
 	}
 
 	public void HandleMessage(Message m)

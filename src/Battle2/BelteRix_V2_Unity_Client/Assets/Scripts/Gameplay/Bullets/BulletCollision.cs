@@ -125,7 +125,7 @@ public class BulletCollision : MonoBehaviour
             // Destroy Bullet if hit a Valid Player
             if (otherPlayerObj != bullet.Player)
             {
-                if (name != ("DummyPlayer" + bullet.OriginalPlayer.GetComponentInChildren<PlayerData>().PlayerID))
+                if (other.name != ("DummyPlayer" + bullet.OriginalPlayer.GetComponentInChildren<PlayerData>().PlayerID))
                 {
                     otherPlayerObj.GetComponent<HandleBulletHit>().HandleBulletCollision(bullet.gameObject);
                     DestroyBullet();
@@ -243,7 +243,7 @@ public class BulletCollision : MonoBehaviour
             // Destroy Bullet if hit a Valid Player
             if (otherPlayerObj != bullet.Player)
             {
-                if (name != ("DummyPlayer" + bullet.OriginalPlayer.GetComponentInChildren<PlayerData>().PlayerID))
+                if (other.name != ("DummyPlayer" + bullet.OriginalPlayer.GetComponentInChildren<PlayerData>().PlayerID))
                 {
                     otherPlayerObj.GetComponent<HandleBulletHit>().HandleBulletCollision(bullet.gameObject);
                     DestroyBullet();

@@ -89,6 +89,12 @@ public class PlayerGravityPull : MonoBehaviour {
 	
     void Update ()
     {
+        // the hole's gravity well draws the ship toward its centre
+        if (targetHole != null && targetHole.IsActive && !Singleton<PauseManager>.Instance.Paused)
+        {
+            Vector2 toHole = targetHole.transform.position - transform.position;
+            thrust.AddForce(toHole.normalized * targetHole.GravityPull * Time.deltaTime);
+        }
 	}
 
     #endregion

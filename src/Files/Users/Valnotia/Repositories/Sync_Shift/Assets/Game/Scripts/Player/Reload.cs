@@ -24,6 +24,9 @@ public class Reload : MonoBehaviour
     private void OnDisable()
     {
         GetComponent<ShootBullet>().OnShoot -= StartReload;
+        GetComponent<ShootBullet>().OnCloneShoot -= StartReload;
+		GetComponent<ShootBullet>().OnSyncMasterShoot -= StartSyncReload;
+		GetComponent<ShootBullet>().OnSyncDummyShoot -= StartReload;
     }
 
     private void Update() 
