@@ -117,7 +117,7 @@ public static partial class GameScene {
 	}
 
 	// A wall and its growth preview under one holder; zoom walls grow it by whole 15-unit tiles.
-	public static GameObject AddWall(GameObject stage, string name, float x, float y, Vector2 size) {
+	private static GameObject AddWall(GameObject stage, string name, float x, float y, Vector2 size) {
 		GameObject holder = Make.Obj(name, stage, x, y);
 		tk2dSprite look = Make.Sprite("Preview", holder, "wallPreview");
 		look.scale = new Vector3(size.x, size.y, 1f);
@@ -139,7 +139,7 @@ public static partial class GameScene {
 	}
 
 	// A train of cars riding back and forth between StartPoint and EndPoint once the stage has transitioned in.
-	public static GameObject AddMover(GameObject stage, Vector2 from, Vector2 to, ushort cars) {
+	private static GameObject AddMover(GameObject stage, Vector2 from, Vector2 to, ushort cars) {
 		GameObject mover = Make.Obj("Mover", stage);
 		Make.Add<MoverTrain>(mover).Set("moverCar", Asset(ref moverCarPrefab, BuildMoverCar)).Set("carConnector", Asset(ref connectorPrefab, BuildCarConnector));
 		Make.Add<Mover>(mover).Set("numCars", cars).Set("travelTime", 1.33f).Set("restTime", 0.66f).Set("easeType", Interpolate.EaseType.EaseInOutQuad);
@@ -184,7 +184,7 @@ public static partial class GameScene {
 	}
 
 	// Two linked pads: a ship entering one pad ("Telepad") leaves the other; leaving its wider "TelepadExit" re-arms it.
-	public static GameObject AddTelepads(GameObject stage, Vector2 a, Vector2 b) {
+	private static GameObject AddTelepads(GameObject stage, Vector2 a, Vector2 b) {
 		GameObject link = Make.Obj("Telepads", stage);
 		foreach (Vector2 at in new[] { a, b }) {
 			GameObject pad = Make.Sprite("Telepad", link, "telepad").gameObject;
@@ -206,7 +206,7 @@ public static partial class GameScene {
 	}
 
 	// A pad a ship claims by flying over it; the claimer's next shot lights the pit, which kills whoever is in it.
-	public static GameObject AddZapPad(GameObject stage, Vector2 at, Vector2 pit) {
+	private static GameObject AddZapPad(GameObject stage, Vector2 at, Vector2 pit) {
 		tk2dSprite sprite = Make.Sprite("ZapPad", stage, "zapPad");
 		GameObject pad = sprite.gameObject;
 		pad.transform.localPosition = at;
@@ -225,7 +225,7 @@ public static partial class GameScene {
 	}
 
 	// Betty, with her face parts, the search point she sweeps and the line she draws to her target.
-	public static Betty AddBetty(GameObject stage, Vector2 bed) {
+	private static Betty AddBetty(GameObject stage, Vector2 bed) {
 		GameObject search = Make.Obj("SearchPoint", stage);
 		Make.Add<Move>(search).Set("duration", 1.33f);
 		GameObject root = Make.Obj("Betty", stage, bed.x, bed.y);

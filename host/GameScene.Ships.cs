@@ -29,7 +29,7 @@ public static partial class GameScene {
 	}
 
 	// One ship, as the player scripts find it (usable by any scene; lobby: parent = the quad, name = "Player"):
-	//   <name> (tag "Player", layer ShipLayer): Rigidbody2D, PolygonCollider2D, AudioSource, PlayerCollision, HandlePlayerHit,
+	//   <name> (tag "Player", layer ShipLayer): Rigidbody2D, PolygonCollider2D (off until spawned), AudioSource, PlayerCollision, HandlePlayerHit,
 	//     HandleObstacleHit
 	//   PlayerBehavior: tk2dSprite (ship colour), PlayerData/PlayerConfig (playerId), PlayerInput, PlayerRotate, PlayerThrust,
 	//     ShootBullet (bulletPool), ShotCharge, ChangeColor, Reload, Scale, ScaleTo (off), PlayerDeath, ShowDeathEffect
@@ -48,7 +48,10 @@ public static partial class GameScene {
 		ship.tag = "Player";
 		ship.layer = ShipLayer;
 		Make.Add<Rigidbody2D>(ship);
-		Make.Add<PolygonCollider2D>(ship).points = new Vector2[] { new Vector2(-20f, -24f), new Vector2(20f, -24f), new Vector2(0f, 28f) };
+		// off until PlayerSpawn.Spawn (hidden ships waiting at the origin must not bump into each other)
+		PolygonCollider2D hull = Make.Add<PolygonCollider2D>(ship);
+		hull.points = new Vector2[] { new Vector2(-20f, -24f), new Vector2(20f, -24f), new Vector2(0f, 28f) };
+		hull.enabled = false;
 		Make.Add<AudioSource>(ship).playOnAwake = false;
 		Make.Add<PlayerCollision>(ship);
 		Make.Add<HandlePlayerHit>(ship).Set("smallKnockbackClip", Assets.Clip("smallKnockback", 0.2f)).Set("knockbackClip", Assets.Clip("knockback", 0.3f));

@@ -97,6 +97,12 @@ public class EffectsTests {
 		Assert.True(body.FindChild("DropShadow").GetComponent<MeshRenderer>().enabled);
 		Assert.Equal(new Vector3(-400f / 576f * 12f, 300f / 432f * 12f, 0f), Quaternion.Euler(0f, 0f, -90f) * body.FindChild("DropShadow").localPosition, new Vector3Comparer());
 
+		TrailScaleEffect trailScale = flame.GetComponentInChildren<TrailScaleEffect>();
+		trailScale.TargetScale = 0.5f;
+		trailScale.Scale(0.2f);
+		Play.Wait(0.3f);
+		Assert.Equal(8f, flame.GetComponentInChildren<TrailRenderer>().startWidth);
+
 		Input.SetKey(KeyCode.W, true);
 		Play.Wait(0.5f);
 		Assert.InRange(flame.localScale.x, 0.25f, 1.25f);
@@ -210,8 +216,11 @@ public class EffectsTests {
 		Assert.True(falling.GetComponent<MeshRenderer>().enabled);
 		Assert.NotNull(falling.transform.FindChild("Trail"));
 		Assert.InRange(falling.transform.localPosition.y, -30f, 40f);
-		Play.Wait(0.8f);
+		for (int i = 0; i < 60 && falling.GetComponent<MeshRenderer>().enabled; i++) {
+			Engine.Step();
+		}
 		Assert.False(falling.GetComponent<MeshRenderer>().enabled);
+		Assert.InRange(falling.transform.localPosition.y, -27f, -22f);
 		Match.NoErrors();
 	}
 }

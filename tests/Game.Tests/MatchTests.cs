@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // GameScene, loaded as the lobby leaves it: players joined with names, a game type chosen.
+// Keys: P0 W thrust, A/D turn, E shoot and select, S down in popups, Esc pause; P1 Y shoot and select; P2 O select.
 public static class Match {
 	public static readonly string[] Basic = { "deadly bullet", "deadly walls", "naked" };
 

@@ -35,11 +35,11 @@ public class MatchRulesTests {
 	}
 
 	static GameObject Ship(int id) {
-		return GameObject.Find("Game/Players/Player" + id);
+		return Match.Ship(id);
 	}
 
 	static GameObject Body(int id) {
-		return Ship(id).transform.FindChild("PlayerBehavior").gameObject;
+		return Match.Body(id);
 	}
 
 	static bool Alive(int id) {
@@ -200,6 +200,11 @@ public class MatchRulesTests {
 		Assert.True(bullet.Direction.x > 0f);	// bounced back off the wall
 		Play.Wait(14f);
 		Assert.False(wall.gameObject.activeSelf);
+		Place(0, -400f, 300f, -90f);
+		Play.Key(KeyCode.E);	// the same wall again, told once of its depletion
+		Play.Wait(0.6f);
+		Assert.True(wall.gameObject.activeSelf);
+		Assert.Single(wall.OnReflectorWallDepleted.GetInvocationList());
 		Play.NoErrors();
 	}
 
@@ -327,6 +332,83 @@ public class MatchRulesTests {
 		Assert.Equal(1f, StatTracker.Instance.GetStat(0, "Wallops"));
 		Play.Wait(0.5f);
 		Assert.Null(pad.GetComponent<ZapPad>().ControllingPlayer);	// used up
+		Play.NoErrors();
+	}
+
+	internal static GameObject ActiveStage {
+		get { return (GameObject)Match.State.Get("activeStage"); }
+	}
+
+	[Fact]
+	public void EachMatchSwitchesTheRuleComponentsOnForItsRulesetAndTheNextMatchResetsThem() {
+		string[] rules = { "bounce bullet", "bounce walls", "shielded", "holes", "stealth", "zoom walls" };
+		Match.Start(rules: rules, setup: d => d.SectorNumber = 1);
+		Match.ToRunning();
+		Func<Type, bool> on = t => ((Behaviour)Body(0).GetComponent(t)).enabled;
+		Type[] stealthAndHoles = { typeof(ConstantFade), typeof(MakeVisibleOnShot), typeof(FallIntoHole), typeof(SpawnHole), typeof(PlayerGravityPull) };
+		Type[] sync = { typeof(SyncThrust), typeof(ManageSyncSpeed), typeof(ShowSyncMarker), typeof(SyncShoot) };
+		Assert.All(stealthAndHoles, t => Assert.True(on(t)));
+		Assert.All(sync, t => Assert.False(on(t)));
+		Assert.Equal(C.BulletCollisionResponse.Knockback, Body(0).GetComponent<HandleBulletHit>().Get("collisionResponse"));
+		Assert.Equal(C.PlayerCollisionResponse.Knockback, Ship(0).GetComponent<HandleObstacleHit>().Get("collisionResponse"));
+		Assert.Equal(C.PlayerCollisionResponse.Knockback, Ship(0).GetComponent<HandlePlayerHit>().Get("collisionResponse"));
+		Assert.True(Body(0).transform.FindChild("Shield").GetComponent<MeshRenderer>().enabled);
+		Assert.False(Body(0).transform.FindChild("Icon/RefillEffect").gameObject.activeSelf);
+		Assert.Equal("Stage0", ActiveStage.name);
+		Transform wall = ActiveStage.transform.FindChild("Obstacle0/Wall");
+		Assert.Equal("wall_bounce", wall.GetComponent<tk2dSprite>().CurrentSprite.name);
+		Assert.Equal("wallPreview_bounce", wall.parent.FindChild("Preview").GetComponent<tk2dSprite>().CurrentSprite.name);
+		Assert.True(wall.GetComponent<Grow>().enabled && wall.GetComponent<GrowthTimer>().enabled);
+		Assert.Equal("moverBody_bounce", ActiveStage.transform.FindChild("Mover/TrainContainer/MoverCar0/Image").GetComponent<tk2dSprite>().CurrentSprite.name);
+		Assert.True(GameObject.Find("Game").transform.FindChild("HolePool").gameObject.activeSelf);
+
+		// the pause menu's "change game" to the sync preset: the next match starts from a reset
+		Match.State.HandleGameAction(C.GameAction.ChangeToPreset, 1);
+		Play.Wait(1f);
+		Match.ToRunning();
+		Assert.Equal(new[] { "sync thrust", "sync shot", "deadly bullet", "bounce walls", "shielded" }, RulesetTests.Signals(GameData.Instance.Ruleset));
+		Assert.All(stealthAndHoles, t => Assert.False(on(t)));
+		Assert.All(sync, t => Assert.True(on(t)));
+		Assert.True(Body(0).GetComponent<ShootBullet>().SyncShotsEnabled);
+		Assert.Equal(C.BulletCollisionResponse.Die, Body(0).GetComponent<HandleBulletHit>().Get("collisionResponse"));
+		Assert.True(Body(0).transform.FindChild("Icon/RefillEffect").gameObject.activeSelf);
+		wall = ActiveStage.transform.FindChild("Obstacle0/Wall");
+		Assert.False(wall.GetComponent<Grow>().enabled);
+		Assert.False(GameObject.Find("Game").transform.FindChild("HolePool").gameObject.activeSelf);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void BettySleepsUntilAShotHuntsWhoeverHitsHerKillsOnContactAndGoesBackToBedWhenTheRoundEnds() {
+		Match.Start(setup: d => d.SectorNumber = 3);
+		Match.ToRunning();
+		Betty betty = ActiveStage.GetComponentInChildren<Betty>();
+		Assert.Equal(new Vector2(0f, 380f), (Vector2)betty.transform.position);
+		Assert.Equal("Sleeping", betty.Get("state").ToString());
+		Place(1, 0f, 150f, 0f);
+		Play.Key(KeyCode.Y);	// player 1 shoots her from below: the shot wakes her, the hit makes player 1 her target
+		Play.Wait(0.3f);
+		Assert.NotEqual("Sleeping", betty.Get("state").ToString());
+		Play.Wait(0.3f);
+		Assert.Equal(Ship(1), betty.Get("target"));
+		Play.Wait(2f);
+		Assert.False(Alive(1));	// caught
+		Play.Wait(4f);
+		Assert.Equal("Sleeping", betty.Get("state").ToString());	// the round is over: back in bed
+		Assert.True(((Vector2)betty.transform.position - new Vector2(0f, 380f)).magnitude <= 5f);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void BettyHearsEachShotOnceWhenHerStageComesBackForTheNextMatch() {
+		Match.Start(setup: d => d.SectorNumber = 3);
+		Match.ToRunning();
+		Match.State.HandleGameAction(C.GameAction.ChangeToPreset, 0);	// her stage goes away and comes back
+		Play.Wait(1f);
+		Match.ToRunning();
+		Betty betty = ActiveStage.GetComponentInChildren<Betty>();
+		ShootBullet gun = Body(0).GetComponent<ShootBullet>();
+		Assert.Equal(1, gun.OnBulletSpawn.GetInvocationList().Count(d => d.Target == betty));	// not once per match played
 		Play.NoErrors();
 	}
 }

@@ -158,4 +158,42 @@ public class RulesetTests {
 		Assert.Empty(rules.GetCustomRuleset());
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void ManageGameStateDealsTheRulesetOfEachGameTypeAndRandomSectorsIncludeSectorZero() {
+		Match.Start();
+		Match.ToRunning();
+		Match.State.HandleGameAction(C.GameAction.ChangeToChaos, 0);	// the pause menu's "change game"
+		Play.Wait(1f);
+		Assert.Equal(C.GameType.Chaos, GameData.Instance.GameType);
+		Assert.Contains(GameData.Instance.Ruleset[0].Signal, new[] { "zoom walls", "holes", "sync shot", "stealth" });
+		Match.Start(setup: d => { d.GameType = C.GameType.Fave; d.PanelSelected = 2; });	// an empty fave slot plays the defaults
+		Engine.Step();
+		Assert.Equal(new[] { "deadly bullet", "deadly walls", "naked" }, RulesetTests.Signals(GameData.Instance.Ruleset));
+		Match.Start(rules: new[] { "holes" });
+		Engine.Step();
+		Assert.Equal(new[] { "holes" }, RulesetTests.Signals(GameData.Instance.Ruleset));
+		Match.Start(setup: d => Unlock(C.GameType.RuleUnlock, "\"ruleUnlocks\":[\"adrenaline shots\"],\"ruleUnlockStates\":[true],\"ruleUnlockNotifications\":[true]"));
+		Engine.Step();
+		Assert.Equal("adrenaline shots", GameData.Instance.Ruleset[0].Signal);
+		Match.Start(setup: d => { Unlock(C.GameType.StageUnlock, "\"sectorUnlocks\":[\"Sector1\"],\"sectorUnlockStates\":[true]"); d.SectorNumber = 1; });
+		Engine.Step();
+		Assert.Equal(new[] { "deadly bullet", "bounce walls", "shielded" }, RulesetTests.Signals(GameData.Instance.Ruleset));	// preset "sector 1"
+		Assert.Equal("Sector1", MatchRulesTests.ActiveStage.transform.parent.name);
+		// random sectors with only sector 0 open: it is drawn (it used to loop forever looking for an unlocked one)
+		for (int i = 0; i < 3; i++) {
+			Match.Start(setup: d => { d.RandomizedSector = true; d.ClearForcedStage(); });
+			Engine.Step();
+			Assert.Equal("Sector0", MatchRulesTests.ActiveStage.transform.parent.name);
+		}
+		Play.NoErrors();
+	}
+
+	// Writes the unlock save (the fields given), has UnlockManager read it and picks the game type.
+	static void Unlock(C.GameType type, string fields) {
+		Directory.CreateDirectory(Play.DataDir);
+		File.WriteAllText(Path.Combine(Play.DataDir, "unlocks.dat"), "{\"gamesPlayed\":30," + fields + "}");
+		UnlockManager.Instance.Load();
+		GameData.Instance.GameType = type;
+	}
 }

@@ -178,6 +178,7 @@ public class ShipTests {
 		Assert.Equal(1f, StatTracker.Instance.GetStat(1, "Defeats"));
 		Assert.Equal(1f, StatTracker.Instance.GetStat(0, "Wallops"));
 		Assert.Equal(1f, StatTracker.Instance.GetStat(0, "ShotsLanded"));
+		Assert.Equal(0f, StatTracker.Instance.GetStat(0, "Crashes") + StatTracker.Instance.GetStat(1, "Crashes"));
 		Play.Wait(1f);
 		Assert.Null(GameObject.Find("PlayerExplosion1(Clone)"));
 		Match.NoErrors();

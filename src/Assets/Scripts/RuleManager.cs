@@ -90,6 +90,7 @@ public class RuleManager : Singleton<RuleManager>
     void InitPartyBags()
     {
 		RefreshPartyBags();
+		RefreshChaosBags();
 		for(int i = 0; i < 4; i++)
 		{
 			presetBag.Add(GetPresetRuleset(i), 1);
