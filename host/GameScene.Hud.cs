@@ -63,11 +63,12 @@ public static partial class GameScene {
 		return banner;
 	}
 
-	// The match's rules, one icon and name each (ShowAppliedRules fills them when the intro shows).
+	// The match's rules, one icon and name each (ShowAppliedRules fills them when the intro shows): as many as a
+	// ruleset can hold, one rule of each mandatory group and every optional rule.
 	private static void AppliedRules(GameObject parent) {
 		GameObject rules = Make.Obj("AppliedRules", parent, 0f, -200f);
-		for (int i = 0; i < 6; i++) {
-			GameObject icon = Make.Obj("RuleIcon" + i, rules, (i - 2.5f) * 160f, 0f);
+		for (int i = 0; i < 14; i++) {
+			GameObject icon = Make.Obj("RuleIcon" + i, rules, (i % 7 - 3) * 160f, -(i / 7) * 160f);
 			Make.Add<tk2dSpriteAnimator>(Make.Sprite("Image", icon, "ruleIcon").gameObject);
 			Make.Text("Text", icon);
 			Make.Add<RuleIcon>(icon);
