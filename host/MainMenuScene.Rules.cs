@@ -206,33 +206,14 @@ public static partial class MainMenuScene {
 		private static SliderMenuOption[] PartyContent(GameObject menu) {
 			GameObject options = Options(menu, "MenuOptions", -300f, 180f);
 			SliderMenuOption[] sliders = {
-				PartySlider(options, "RoundsToWin", "rounds to win", "rounds", 1f, 10f, 0f),
-				PartySlider(options, "TimeLimit", "time limit", "minutes", 1f, 10f, -70f),
-				PartySlider(options, "Respawns", "respawns", "lives", 0f, 10f, -140f)
+				AddSliderOption(options, "RoundsToWin", "rounds to win", "rounds", 1f, 10f, 0f),
+				AddSliderOption(options, "TimeLimit", "time limit", "minutes", 1f, 10f, -70f),
+				AddSliderOption(options, "Respawns", "respawns", "lives", 0f, 10f, -140f)
 			};
 			FinishOption<BasicMenuOption>(OptionObject(options, "Start", "let's party", -210f), "StartPartyGame");
 			FinishOptions(options, -60f);
 			Wheel(menu).transform.localPosition = new Vector3(400f, 0f, 0f);
 			return sliders;
-		}
-
-		// A slider from min to max by 1: bar (frame, cap, fill) and a button showing the value (Slider goes on after them).
-		private static SliderMenuOption PartySlider(GameObject options, string name, string text, string unit, float min, float max, float y) {
-			GameObject go = OptionObject(options, name, text, y);
-			GameObject slider = Make.Obj("Slider", go, 300f, 0f);
-			GameObject bar = Make.Obj("Bar", slider);
-			Make.Sprite("Frame", bar, "sliderFrame").scale = new Vector3(200f, 1f, 1f);
-			Make.Sprite("RightCap", bar, "sliderCap").transform.localPosition = new Vector3(200f, 0f, 0f);
-			Make.Add<Scale>(Make.Sprite("Fill", bar, "sliderFill").gameObject).Set("duration", 0.08f);
-			Make.Add<SliderBar>(bar);
-			GameObject button = Make.Obj("Button", slider);
-			Make.Sprite("Foreground", button, "sliderButton");
-			Make.Text("Value", button);
-			Make.Text("Descriptor", button).transform.localPosition = new Vector3(0f, -30f, 0f);
-			Make.Add<Move>(button).Set("duration", 0.08f);
-			Make.Add<SliderButton>(button).Set("description", unit);
-			Make.Add<Slider>(slider).Set("minValue", min).Set("maxValue", max).Set("incrementValue", 1f);
-			return FinishOption<SliderMenuOption>(go);
 		}
 
 		// The party wheel: 8 wedges round a spinning hub, presets 0-3 between chaos rule counts 4-7 (what PartyPrep spins in a game).

@@ -112,8 +112,8 @@ public static partial class MainMenuScene {
 		GameObject menu = Make.Obj("OptionsMenu", menuManager);
 		Appear(Make.Text("Title", menu, "options").gameObject, 0f, 60f).transform.localPosition = new Vector3(0f, 300f, 0f);
 		GameObject options = Options(menu, "MenuOptions", -300f, 180f);
-		SliderMenuOption music = AddSliderOption(options, "MusicVolume", "music", 0f);
-		SliderMenuOption sfx = AddSliderOption(options, "SfxVolume", "sound", -70f);
+		SliderMenuOption music = AddSliderOption(options, "MusicVolume", "music", "vol", 0f, 10f, 0f);
+		SliderMenuOption sfx = AddSliderOption(options, "SfxVolume", "sound", "vol", 0f, 10f, -70f);
 		StringCarouselMenuOption resolution = AddCarouselOption(options, "Resolution", "resolution", -140f);
 		ToggleMenuOption fullscreen = AddToggleOption(options, "Fullscreen", "fullscreen", -210f);
 		ToggleMenuOption vsync = AddToggleOption(options, "VSync", "vsync", -280f);
@@ -125,8 +125,8 @@ public static partial class MainMenuScene {
 			.Set("masterMixerGroup", Assets.Group("Master"));
 	}
 
-	// A 0..10 slider: bar (frame, cap, fill) and a button showing the value.
-	private static SliderMenuOption AddSliderOption(GameObject options, string name, string text, float y) {
+	// A slider from min to max by 1: bar (frame, cap, fill) and a button showing the value with its unit.
+	private static SliderMenuOption AddSliderOption(GameObject options, string name, string text, string unit, float min, float max, float y) {
 		GameObject go = OptionObject(options, name, text, y);
 		GameObject slider = Make.Obj("Slider", go, 300f, 0f);
 		GameObject bar = Make.Obj("Bar", slider);
@@ -139,8 +139,8 @@ public static partial class MainMenuScene {
 		Make.Text("Value", button);
 		Make.Text("Descriptor", button).transform.localPosition = new Vector3(0f, -30f, 0f);
 		Make.Add<Move>(button).Set("duration", 0.08f);
-		Make.Add<SliderButton>(button).Set("description", "vol");
-		Make.Add<Slider>(slider).Set("minValue", 0f).Set("maxValue", 10f).Set("incrementValue", 1f);
+		Make.Add<SliderButton>(button).Set("description", unit);
+		Make.Add<Slider>(slider).Set("minValue", min).Set("maxValue", max).Set("incrementValue", 1f);
 		return FinishOption<SliderMenuOption>(go);
 	}
 

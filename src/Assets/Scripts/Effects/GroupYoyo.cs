@@ -40,31 +40,16 @@ public class GroupYoyo : Yoyo {
 		return ScaleDuring(base.Enter(), true, enterDuration, enterEaseType);
 	}
 
-	// Runs Yoyo's phase (its timing and state switches) and eases the children's scales alongside it.
 	private IEnumerator ScaleDuring(IEnumerator phase, bool toStart, float phaseDuration, Interpolate.EaseType easeType) {
 		Vector2[] from = new Vector2[group.Length];
 		for (int i = 0; i < group.Length; i++) {
 			from[i] = group[i].localScale;
 		}
-		Interpolate.Function ease = Interpolate.Ease(easeType);
-		EaseParams easeParams = new EaseParams();
-		easeParams.EndValue = 1f;
-		easeParams.Duration = phaseDuration;
-		float elapsed = 0f;
-		while (phase.MoveNext()) {
-			yield return phase.Current;
-			elapsed += Time.deltaTime;
-			if (elapsed < phaseDuration) {
-				easeParams.Elapsed = elapsed;
-				float t = ease(easeParams);
-				for (int i = 0; i < group.Length; i++) {
-					SetScale(group[i], from[i] + ((toStart ? startScales[i] : targetScale) - from[i]) * t);
-				}
+		return EaseDuring(phase, phaseDuration, easeType, t => {
+			for (int i = 0; i < group.Length; i++) {
+				SetScale(group[i], from[i] + ((toStart ? startScales[i] : targetScale) - from[i]) * t);
 			}
-		}
-		for (int i = 0; i < group.Length; i++) {
-			SetScale(group[i], toStart ? startScales[i] : targetScale);
-		}
+		});
 	}
 
 	private void SetScale(Transform t, Vector2 scale) {

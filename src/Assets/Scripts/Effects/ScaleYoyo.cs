@@ -32,24 +32,9 @@ public class ScaleYoyo : Yoyo {
 		return ScaleDuring(base.Enter(), startScale, enterDuration, enterEaseType);
 	}
 
-	// Runs Yoyo's phase (its timing and state switches) and eases the scale alongside it.
 	private IEnumerator ScaleDuring(IEnumerator phase, Vector2 to, float phaseDuration, Interpolate.EaseType easeType) {
 		Vector2 from = transform.localScale;
-		Interpolate.Function ease = Interpolate.Ease(easeType);
-		EaseParams easeParams = new EaseParams();
-		easeParams.EndValue = 1f;
-		easeParams.Duration = phaseDuration;
-		float elapsed = 0f;
-		while (phase.MoveNext()) {
-			yield return phase.Current;
-			elapsed += Time.deltaTime;
-			if (elapsed < phaseDuration) {
-				easeParams.Elapsed = elapsed;
-				float t = ease(easeParams);
-				SetScale(from + (to - from) * t);
-			}
-		}
-		SetScale(to);
+		return EaseDuring(phase, phaseDuration, easeType, t => SetScale(from + (to - from) * t));
 	}
 
 	private void SetScale(Vector2 scale) {

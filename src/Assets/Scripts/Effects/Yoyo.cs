@@ -120,4 +120,25 @@ public abstract class Yoyo : MonoBehaviour
     {
         get { return enterDuration + holdDuration + exitDuration; }
     }
+
+    // Runs a phase (its timing and state switches) and applies its eased progress, 0 to 1, alongside it.
+    protected IEnumerator EaseDuring(IEnumerator phase, float phaseDuration, Interpolate.EaseType easeType, System.Action<float> apply)
+    {
+        Interpolate.Function ease = Interpolate.Ease(easeType);
+        EaseParams easeParams = new EaseParams();
+        easeParams.EndValue = 1f;
+        easeParams.Duration = phaseDuration;
+        float elapsed = 0f;
+        while (phase.MoveNext())
+        {
+            yield return phase.Current;
+            elapsed += Time.deltaTime;
+            if (elapsed < phaseDuration)
+            {
+                easeParams.Elapsed = elapsed;
+                apply(ease(easeParams));
+            }
+        }
+        apply(1f);
+    }
 }

@@ -62,36 +62,24 @@ public class Shake : Yoyo {
 	protected override IEnumerator Exit() {
 		float side = shakesDone % 2 == 0 ? 1f : -1f;
 		Vector3 offset = (Vector3)(direction.normalized * shakeOffset * side);
-		return MoveDuring(base.Exit(), startPos + offset, exitDuration, exitEaseType, false);
+		return MoveDuring(base.Exit(), startPos + offset, exitDuration, exitEaseType);
 	}
 
 	protected override IEnumerator Enter() {
-		return MoveDuring(base.Enter(), startPos, enterDuration, enterEaseType, true);
-	}
-
-	// Runs Yoyo's phase (its timing and state switches) and eases the position alongside it.
-	private IEnumerator MoveDuring(IEnumerator phase, Vector3 to, float phaseDuration, Interpolate.EaseType easeType, bool endsShake) {
-		Vector3 from = transform.localPosition;
-		Interpolate.Function ease = Interpolate.Ease(easeType);
-		EaseParams easeParams = new EaseParams();
-		easeParams.EndValue = 1f;
-		easeParams.Duration = phaseDuration;
-		float elapsed = 0f;
-		while (phase.MoveNext()) {
-			yield return phase.Current;
-			elapsed += Time.deltaTime;
-			if (elapsed < phaseDuration) {
-				easeParams.Elapsed = elapsed;
-				transform.localPosition = from + (to - from) * ease(easeParams);
-			}
+		IEnumerator move = MoveDuring(base.Enter(), startPos, enterDuration, enterEaseType);
+		while (move.MoveNext()) {
+			yield return move.Current;
 		}
-		transform.localPosition = to;
-
-		if (endsShake && ++shakesDone >= numShakes) {
+		if (++shakesDone >= numShakes) {
 			isActive = false;
 			if (OnShakeFinished != null) {
 				OnShakeFinished();
 			}
 		}
+	}
+
+	private IEnumerator MoveDuring(IEnumerator phase, Vector3 to, float phaseDuration, Interpolate.EaseType easeType) {
+		Vector3 from = transform.localPosition;
+		return EaseDuring(phase, phaseDuration, easeType, t => transform.localPosition = from + (to - from) * t);
 	}
 }
