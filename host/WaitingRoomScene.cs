@@ -91,11 +91,11 @@ public static class WaitingRoomScene {
 	}
 
 	// The ship is GameScene's (the lobby's scripts use its spawn, hiding, input, thrust, turning and shooting); in the lobby
-	// it bounces off the quad's guards instead of crashing into them.
+	// a ship that crashes into the quad's guards spawns again (AutoRespawn).
 	private static PlayerConfig BuildShip(GameObject quad, int id, ObjectPooler pool) {
 		GameObject ship = GameScene.BuildShip(quad, id, pool, "Player");
 		ship.transform.localPosition = SpawnPoint;
-		ship.GetComponent<HandleObstacleHit>().CollisionResponse = C.PlayerCollisionResponse.Knockback;
+		Make.Add<AutoRespawn>(ship.GetComponentInChildren<PlayerDeath>().gameObject);
 		return ship.GetComponentInChildren<PlayerConfig>();
 	}
 

@@ -187,6 +187,25 @@ public class LobbyTests {
 	}
 
 	[Fact]
+	public void AShipThatCrashesIntoTheGuardsSpawnsAgain() {
+		Enter();
+		Join(KeyCode.E);
+		bool crashed = false;
+		for (int i = 0; i < 180 && !crashed; i++) {
+			Input.SetKey(KeyCode.W, true);
+			Engine.Step();
+			crashed = !ShipShown(0);
+		}
+		Input.SetKey(KeyCode.W, false);
+		Assert.True(crashed);
+		Assert.Equal(1f, Singleton<StatTracker>.Instance.GetStat(0, "Crashes"));
+		Play.Wait(0.5f);
+		Assert.True(ShipShown(0));
+		Assert.Equal(Find("PlayerQuad0/PlayerSpawn0").transform.position, Find("PlayerQuad0/Player").transform.position);
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void TwoPlayersShootTheirTargetsAndTheCountdownStartsTheGameWithThem() {
 		Enter();
 		Join(KeyCode.E);
