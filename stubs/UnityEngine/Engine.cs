@@ -248,11 +248,16 @@ namespace UnityEngine {
 			}
 		}
 
+		// Like Unity's behaviour lists, a pass calls the components that were due when it began: one enabled during the
+		// pass waits for the next one; one disabled or destroyed during it is skipped.
 		private static void CallAll(Msg msg) {
-			foreach (Component c in components.ToArray()) {
-				if (c.info.methods[(int)msg] != null && c.started && !c.destroyed && Enabled(c) && c.gameObject.Live) Call(c, msg);
+			Component[] due = components.Where(c => c.info.methods[(int)msg] != null && Due(c)).ToArray();
+			foreach (Component c in due) {
+				if (Due(c)) Call(c, msg);
 			}
 		}
+
+		private static bool Due(Component c) => c.started && !c.destroyed && Enabled(c) && c.gameObject.Live;
 
 		internal static void QueueDestroy(Object obj, float delay) {
 			if (!(obj is null)) destroys.Add(new KeyValuePair<Object, double>(obj, time + delay));

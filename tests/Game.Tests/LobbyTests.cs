@@ -291,6 +291,11 @@ public class LobbyTests {
 		Assert.Equal("aim: modern", Text(grid + "Row0/MenuOption0"));
 		Assert.Null(Find(ControlsPath(0) + "ClassicMenuOptions"));
 		Assert.Equal("modern", Text(card));
+		// One press, one switch, either way.
+		Press(pad, InputControlType.Action1);
+		Assert.Equal("classic", Text(card));
+		Press(pad, InputControlType.Action1);
+		Assert.Equal("modern", Text(card));
 
 		// Shoot onto Cross, which thrust holds: thrust is cleared and the menu stays until it has a button again.
 		Press(pad, InputControlType.LeftStickY, -1f);
