@@ -361,6 +361,7 @@ public class LobbyTests {
 		Play.Key(KeyCode.E);
 		Play.Wait(0.8f);
 		string shoot = ControlsPath(0) + "KeyboardClassicMenuOptions/Row1/MenuOption1";
+		Assert.Equal("e", Text(shoot + "/ButtonIcon/Key"));
 		Play.Key(KeyCode.S);
 		Play.Key(KeyCode.E);
 		Play.Wait(0.1f);

@@ -36,6 +36,10 @@ public class ButtonIcon : MonoBehaviour {
 		Init();
 	}
 
+	private void Start() {
+		RefreshIcon();
+	}
+
 	public void RefreshIcon() {
 		Init();
 
