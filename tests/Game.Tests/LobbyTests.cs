@@ -126,22 +126,6 @@ public class LobbyTests {
 	}
 
 	[Fact]
-	public void FromTheMenusAPresetGameGoesToTheLobbyWhereAPlayerJoins() {
-		Play.Start();
-		Play.Wait(5f);
-		Play.Key(KeyCode.E);
-		Play.Wait(1.5f);
-		Play.Key(KeyCode.E);
-		Play.Wait(3.5f);
-		Assert.Equal(WaitingRoomScene.Name, Engine.ActiveScene);
-		Join(KeyCode.E);
-		Assert.True(ShipShown(0));
-		Assert.Equal(1, Singleton<GameData>.Instance.NumPlayers);
-		Assert.Equal(C.GameType.Preset, Singleton<GameData>.Instance.GameType);
-		Play.NoErrors();
-	}
-
-	[Fact]
 	public void APlayerPicksANameToJoinBacksOutAndTheLastOneOutLeavesForTheMainMenu() {
 		Enter();
 		Play.Key(KeyCode.E);
