@@ -5,7 +5,7 @@ using UnityEngine;
 // The start: loads the first scene and runs the frame loop, reading one command a line from standard input:
 //   KEY [SECONDS]  hold that KeyCode (one frame when no time is given)
 //   wait SECONDS   run frames
-//   look           print the name and text of every text on screen (active, shown, not faded out)
+//   look           print the name and text of every text on screen (active, shown, not faded, moved or shrunk out)
 public static class Program {
 	public static int Main(string[] args) {
 		Engine.SceneLoading += name => Console.WriteLine("[scene] " + name);
@@ -28,7 +28,10 @@ public static class Program {
 			Engine.Run(seconds);
 		} else if (words[0] == "look") {
 			foreach (tk2dTextMesh mesh in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>()) {
-				if (mesh.gameObject.activeInHierarchy && mesh.GetComponent<Renderer>().enabled && mesh.color.a > 0f && mesh.text != "") {
+				Vector3 at = mesh.transform.position;
+				Vector3 size = mesh.transform.lossyScale;
+				bool onScreen = Mathf.Abs(at.x) <= C.HalfScreenWidth && Mathf.Abs(at.y) <= C.HalfScreenHeight && size.x != 0f && size.y != 0f;
+				if (onScreen && mesh.gameObject.activeInHierarchy && mesh.GetComponent<Renderer>().enabled && mesh.color.a > 0f && mesh.text != "") {
 					Console.WriteLine(mesh.name + ": " + mesh.text);
 				}
 			}
