@@ -97,6 +97,7 @@ public class MatchTests {
 		Assert.True(Match.Visible(0));
 		Assert.Equal(new Vector3(-400f, 300f, 0f), Match.Ship(0).transform.position);
 		Assert.Equal("pilot 1", Match.Text("Game/GameHUD/PlayerHUD1/PlayerName").text);
+		Assert.False(Match.Text("Game/GameHUD/Timer/Time").GetComponent<MeshRenderer>().enabled);
 		Match.NoErrors();
 	}
 
@@ -164,6 +165,7 @@ public class MatchTests {
 		Match.ToRunning();
 		Match.ZeroShootsOne();
 		Assert.Equal("6", Match.Text("Game/GameHUD/Timer/Time").text);
+		Assert.True(Match.Text("Game/GameHUD/Timer/Time").GetComponent<MeshRenderer>().enabled);
 		Assert.Equal(1, GameData.Instance.GetPlayerScore(0));
 		Assert.Equal(-1, GameData.Instance.GetPlayerScore(1));
 		Assert.Equal("-1", Match.Text("Game/GameHUD/PlayerHUD1/ScoreTrackers/TimedScoreTracker/ScoreDot/Score").text);

@@ -21,7 +21,23 @@ public class Timer : MonoBehaviour {
 
 	private void Awake() {
 		texts = GetComponentsInChildren<tk2dTextMesh>(true);
+		ShowTexts(enabled);
 		Reset();
+	}
+
+	// The time left shows while the timer is in use (a game mode enables it only when it plays on time).
+	private void OnEnable() {
+		ShowTexts(true);
+	}
+
+	private void OnDisable() {
+		ShowTexts(false);
+	}
+
+	private void ShowTexts(bool shown) {
+		for (int i = 0; i < texts.Length; i++) {
+			texts[i].GetComponent<Renderer>().enabled = shown;
+		}
 	}
 
 	private void Update() {
