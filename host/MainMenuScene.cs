@@ -22,6 +22,8 @@ public static partial class MainMenuScene {
 	public static GenericPlayerSoundManager Sounds;
 
 	public static void Register() {
+		// the main menu's option list focuses its options when it wakes, so they wake first
+		Engine.SetExecutionOrder(typeof(MainMenuOption), -10);
 	}
 
 	public static void Build() {

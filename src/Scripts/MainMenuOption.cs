@@ -20,7 +20,6 @@ public class MainMenuOption : BasicMenuOption {
 
 	public override void Focus() {
 		base.Focus();
-		if(title == null) return;
 		Color titleColor = title.color;
 		titleColor.a = sprite.color.a;
 		title.color = titleColor;
@@ -44,7 +43,6 @@ public class MainMenuOption : BasicMenuOption {
 
 	public override void Unfocus() {
 		base.Unfocus();
-		if(title == null) return;
 		Color titleColor = title.color;
 		titleColor.a = sprite.color.a;
 		title.color = titleColor;

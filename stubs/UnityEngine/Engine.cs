@@ -219,17 +219,16 @@ namespace UnityEngine {
 		}
 
 		// After a GameObject's activeInHierarchy may have changed: Awake/OnEnable or OnDisable (and stop coroutines) in its subtree.
+		// Components waking go in execution order across the subtree, as Unity's Script Execution Order setting has them.
 		internal static void Refresh(GameObject root) {
 			var tree = new List<GameObject>();
 			CollectTree(root, tree);
-			foreach (GameObject go in tree) {
-				foreach (Component c in go.components.ToArray()) {
-					if (go.Live) {
-						if (!Deferred || c.awoken) AwakeAndEnable(c);
-					} else {
-						Disable(c);
-						if (c is MonoBehaviour mb) StopCoroutines(mb, co => true);
-					}
+			foreach (Component c in tree.SelectMany(go => go.components.ToArray()).OrderBy(OrderOf).ToList()) {
+				if (c.gameObject.Live) {
+					if (!Deferred || c.awoken) AwakeAndEnable(c);
+				} else {
+					Disable(c);
+					if (c is MonoBehaviour mb) StopCoroutines(mb, co => true);
 				}
 			}
 		}
