@@ -408,7 +408,7 @@ public class MatchRulesTests {
 		Match.ToRunning();
 		Betty betty = ActiveStage.GetComponentInChildren<Betty>();
 		ShootBullet gun = Body(0).GetComponent<ShootBullet>();
-		Assert.Equal(1, gun.OnBulletSpawn.GetInvocationList().Count(d => d.Target == betty));	// not once per match played
+		Assert.Equal(1, gun.OnBulletSpawn.GetInvocationList().Count(d => (object)d.Target == betty));	// not once per match played
 		Play.NoErrors();
 	}
 }
