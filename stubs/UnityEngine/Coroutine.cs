@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Coroutine, YieldInstruction, WaitForSeconds(Realtime), WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation (Unity can't be had here).
+// Stand-in for UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame, AsyncOperation (Unity can't be had here).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -30,14 +30,7 @@ namespace UnityEngine {
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForSecondsRealtime : YieldInstruction {
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float time) { seconds = time; }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; }

@@ -10,7 +10,7 @@
 //   Engine.ReportException(Exception e, string where) - log like Unity's console and record in Errors
 //   Instantiate copies every instance field declared by a stand-in component (this assembly) unless [NonSerialized] or a
 //   delegate; scripts' fields only when public or [SerializeField]. Object refs remapped, arrays/List<> copied, plain classes deep-copied.
-// Frame (Step): time advance, PreUpdate, Start, fixed steps (FixedUpdate, Physics2D.Simulate, WaitForFixedUpdate),
+// Frame (Step): time advance, PreUpdate, Start, fixed steps (FixedUpdate, Physics2D.Simulate),
 // Start, Update, coroutines (yield null / WaitForSeconds / async), Invoke, LateUpdate, WaitForEndOfFrame,
 // Destroy()s due, queued scene load, keyboard previous := current. Lifecycle messages are found by name (any access, most derived).
 using System;
@@ -141,7 +141,6 @@ namespace UnityEngine {
 				inFixedStep = true;
 				CallAll(Msg.FixedUpdate);
 				try { Physics2D.Simulate(FixedStep); } catch (Exception e) { ReportException(e, "Physics2D"); }
-				ResumeCoroutines(co => co.waitingFor is WaitForFixedUpdate);
 				inFixedStep = false;
 			}
 			StartPass();
@@ -361,7 +360,6 @@ namespace UnityEngine {
 				co.waitingFor = y;
 				co.waitFrame = Frame;
 				if (y is WaitForSeconds w) co.waitUntil = time + w.seconds;
-				if (y is WaitForSecondsRealtime r) co.waitUntil = unscaledTime + r.seconds;
 				return;
 			}
 		}
@@ -377,9 +375,8 @@ namespace UnityEngine {
 			if (co.waitFrame >= Frame) return false;
 			switch (co.waitingFor) {
 				case WaitForSeconds _: return time + 1e-5 >= co.waitUntil;
-				case WaitForSecondsRealtime _: return unscaledTime + 1e-5 >= co.waitUntil;
 				case AsyncOperation op: return op.isDone;
-				case Coroutine _: case WaitForEndOfFrame _: case WaitForFixedUpdate _: return false;
+				case Coroutine _: case WaitForEndOfFrame _: return false;
 				default: return true;
 			}
 		}

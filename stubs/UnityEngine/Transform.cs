@@ -42,11 +42,6 @@ namespace UnityEngine {
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public int GetSiblingIndex() => parentField is null ? 0 : parentField.children.IndexOf(this);
-		public void SetSiblingIndex(int index) {
-			if (parentField is null) return;
-			parentField.children.Remove(this);
-			parentField.children.Insert(System.Math.Max(0, System.Math.Min(index, parentField.children.Count)), this);
-		}
 
 		public Transform Find(string name) => Find(this, name.Split('/'), 0);
 		public Transform FindChild(string name) => Find(name);
