@@ -16,7 +16,6 @@ namespace InControl {
 
 		public bool WasReleased { get { return !state && lastState; } }
 
-		public bool HasChanged { get { return value != lastValue; } }
 
 		// Called once per InControl update with the new value; the previous one becomes LastValue.
 		internal void Commit(float newValue) {

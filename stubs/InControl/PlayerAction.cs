@@ -44,14 +44,6 @@ namespace InControl {
 			return true;
 		}
 
-		public void RemoveBinding(BindingSource binding) {
-			bindings.Remove(binding);
-		}
-
-		public void ClearBindings() {
-			bindings.Clear();
-		}
-
 		internal bool HasBinding(BindingSource binding) {
 			return bindings.Contains(binding);
 		}

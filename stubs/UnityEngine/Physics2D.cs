@@ -37,11 +37,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) {
-			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) throw new ArgumentOutOfRangeException("layer1", "Layer numbers must be between 0 and 31");
-			return (ignoredLayers[layer1] & (1u << layer2)) != 0;
-		}
-
 		public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true) {
 			if (collider1 == null || collider2 == null) {
 				Debug.LogError("Physics2D.IgnoreCollision: a collider is null");

@@ -5,8 +5,6 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random rng = new System.Random();
 
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-
 		// Inclusive of 0 and 1, like Unity.
 		public static float value => rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);
 
@@ -17,13 +15,6 @@ namespace UnityEngine {
 			if (min < max) return rng.Next(min, max);
 			if (min == max) return min;
 			return rng.Next(max + 1, min + 1);
-		}
-
-		public static Vector2 insideUnitCircle {
-			get {
-				double angle = rng.NextDouble() * 2.0 * Math.PI, r = Math.Sqrt(value);
-				return new Vector2((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r));
-			}
 		}
 	}
 }

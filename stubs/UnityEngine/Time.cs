@@ -7,7 +7,6 @@ namespace UnityEngine {
 
 		public static float deltaTime => Engine.inFixedStep ? Engine.FixedStep : Engine.deltaTime;
 		public static float unscaledDeltaTime => Engine.Frame > 0 ? Engine.FixedStep : 0f;
-		public static float fixedDeltaTime => Engine.FixedStep;
 		public static float time => (float)Engine.time;
 		public static float unscaledTime => (float)Engine.unscaledTime;
 		public static float realtimeSinceStartup => (float)Engine.unscaledTime;
