@@ -47,8 +47,7 @@ public class ZapPad : MonoBehaviour {
 		}
 
 		isZapping = false;
-		StopListening();
-		controllingPlayer = null;
+		Release();
 	}
 
 	private void RefreshEventSubscriptions() {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Countdown that raises OnTimerComplete when it runs out and shows the time left on the text meshes under it.
-/// StopTimer pauses it, StartTimer resumes it (or starts it over once it has run out), Reset puts the full time back.
+/// StartTimer runs it from the full time, StopTimer stops it, Reset puts the full time back.
 /// </summary>
 public class Timer : MonoBehaviour {
 	public delegate void TimerAction();
@@ -59,9 +59,7 @@ public class Timer : MonoBehaviour {
 	}
 
 	public void StartTimer() {
-		if (remaining <= 0f) {
-			Reset();
-		}
+		Reset();
 		isRunning = true;
 	}
 

@@ -13,12 +13,6 @@ public class Teleport : MonoBehaviour {
 	}
 
 	public void FinishTeleport() {
-		// no trail streaking across the screen from the pad we went in to the one we came out of
-		TrailRenderer[] trails = this.GetComponentsInChildren<TrailRenderer>();
-		for(int i = 0; i < trails.Length; i++) {
-			trails[i].Clear();
-		}
-
 		if(this.OnTeleportFinished != null) {
 			this.OnTeleportFinished();
 		}
