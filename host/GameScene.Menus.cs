@@ -16,7 +16,7 @@ public static partial class GameScene {
 		Engine.SetExecutionOrder(typeof(ManageGameMusic), 10);
 		Transform menus = inGameMenus.transform;
 		GenericPlayerSoundManager sounds = Make.Add<GenericPlayerSoundManager>(Make.Obj("PlayerSounds", inGameMenus))
-			.Set("playerClips", Assets.Clips("playerNote", 4, 0.2f)).Set("mixerGroup", Assets.Group("Sfx"));
+			.Set("playerClips", Assets.Clips("playerNote", 4, 0.2f)).Set("mixerGroup", Assets.Group("SFX"));
 		FillPartyPrep(menus.FindChild("PartyPrep").gameObject, sounds);
 		FillResults(menus.FindChild("MatchResults").gameObject);
 		FillRecap(menus.FindChild("MatchRecap").gameObject);
@@ -201,7 +201,7 @@ public static partial class GameScene {
 		Make.Add<BurstAndFall>(Make.Sprite("LeftHalf", box, "mysteryBoxLeft").gameObject).transform.localPosition = new Vector3(-60f, 0f, 0f);
 		Make.Add<BurstAndFall>(Make.Sprite("RightHalf", box, "mysteryBoxRight").gameObject).transform.localPosition = new Vector3(60f, 0f, 0f);
 		Make.Add<Shake>(box);
-		Make.Add<MysteryBox>(box).Set("shakeClip", Assets.Clip("boxShake", 0.2f)).Set("mixerGroup", Assets.Group("Sfx"));
+		Make.Add<MysteryBox>(box).Set("shakeClip", Assets.Clip("boxShake", 0.2f)).Set("mixerGroup", Assets.Group("SFX"));
 
 		GameObject info = Make.Obj("UnlockInfo", Make.Obj("InfoContainer", menu));
 		Make.Add<TransitionManager>(info);
@@ -223,7 +223,7 @@ public static partial class GameScene {
 
 		menu.GetComponent<UnlockMenu>().Set("drumrollClip", Assets.Clip("drumroll", 3f)).Set("cymbalClip", Assets.Clip("cymbal", 1f))
 			.Set("applauseClip", Assets.Clip("applause", 2f)).Set("fireworksClip", Assets.Clip("fireworks", 2f))
-			.Set("mixerGroup", Assets.Group("Sfx")).Set("drumrollMixerGroup", Assets.Group("Drumroll"));
+			.Set("mixerGroup", Assets.Group("SFX")).Set("drumrollMixerGroup", Assets.Group("Drumroll"));
 	}
 
 	// The camera that shakes, the backgrounds behind the stages, and the pool that safe zones come from.

@@ -59,7 +59,7 @@ public static partial class GameScene {
 
 		Make.Add<TransitionManager>(popup);
 		Make.Add<T>(popup).Set("icon", icon).Set("offscreenPosition", new Vector2(0f, -1200f)).Set("onscreenPosition", Vector2.zero)
-			.Set("enterEaseType", Interpolate.EaseType.EaseOutBack).Set("exitEaseType", Interpolate.EaseType.EaseInBack).Set("mixerGroup", Assets.Group("Sfx"));
+			.Set("enterEaseType", Interpolate.EaseType.EaseOutBack).Set("exitEaseType", Interpolate.EaseType.EaseInBack).Set("mixerGroup", Assets.Group("SFX"));
 		return popup;
 	}
 

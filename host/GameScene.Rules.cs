@@ -89,7 +89,7 @@ public static partial class GameScene {
 		Make.Add<TransitionManager>(hole);
 		Make.Add<AudioSource>(hole).playOnAwake = false;
 		Make.Add<Hole>(hole).Set("inactiveColor", new Color(0.2f, 0.2f, 0.2f)).Set("activeColor", Color.black)
-			.Set("mixerGroup", Assets.Group("Sfx")).Set("spawnStartClips", Assets.Clips("holeSpawnStart", 2))
+			.Set("mixerGroup", Assets.Group("SFX")).Set("spawnStartClips", Assets.Clips("holeSpawnStart", 2))
 			.Set("spawnFinishClips", Assets.Clips("holeSpawnFinish", 2)).Set("growthClips", Assets.Clips("holeGrow", 2))
 			.Set("impactClip", Assets.Clip("holeImpact")).Set("collapseClip", Assets.Clip("holeCollapse"));
 		foreach (string part in new[] { "OuterVoid", "InnerVoid" }) {
@@ -132,7 +132,7 @@ public static partial class GameScene {
 		Make.Add<BoxCollider2D>(wall).size = size;
 		Make.Add<Scale>(wall).Set("duration", 0.33f);
 		Make.Add<GrowthTimer>(wall);
-		Make.Add<Grow>(wall).Set("preview", preview).Set("growClips", Assets.Clips("wallGrow", 3)).Set("mixerGroup", Assets.Group("Sfx"));
+		Make.Add<Grow>(wall).Set("preview", preview).Set("growClips", Assets.Clips("wallGrow", 3)).Set("mixerGroup", Assets.Group("SFX"));
 		Make.Add<SelectObstacleType>(wall).Set("spriteNames", ObstacleSprites).Set("colors", ObstacleColors);
 		Make.Add<ManageObstacleRules>(wall);
 		return wall;
@@ -275,7 +275,7 @@ public static partial class GameScene {
 			.Set("innerLayer", inner.transform).Set("membrane", membrane.transform).Set("teeth", teethManager).Set("morphIcon", morph)
 			.Set("iconSprites", new[] { "bettyIcon_circle", "bettyIcon_triangle", "bettyIcon_diamond", "bettyIcon_star" })
 			.Set("primaryTargetColors", C.PlayerColors).Set("secondaryTargetColors", C.PlayerSecondaryColors)
-			.Set("trackingLine", tracking).Set("lineColor", lineColor).Set("mixerGroup", Assets.Group("Sfx"))
+			.Set("trackingLine", tracking).Set("lineColor", lineColor).Set("mixerGroup", Assets.Group("SFX"))
 			.Set("players", new Transform[4]).Set("primaryIdleColor", Color.white).Set("secondaryIdleColor", Color.gray);
 		GameObject game = Root(stage.transform).gameObject;
 		betty.Set("gameState", game.GetComponent<ManageGameState>());
@@ -347,7 +347,7 @@ public static partial class GameScene {
 		Make.Add<ShowDeathEffect>(ship);
 		Make.Add<SpawnHole>(ship).enabled = false;
 		Make.Add<AdrenalineBoost>(ship).enabled = false;
-		Make.Add<ShootBullet>(ship).Set("mixerGroup", Assets.Group("Sfx"));
+		Make.Add<ShootBullet>(ship).Set("mixerGroup", Assets.Group("SFX"));
 		Make.Add<SyncThrust>(ship).enabled = false;
 		Make.Add<ManageSyncSpeed>(ship).enabled = false;
 		Make.Add<SyncShoot>(ship).enabled = false;

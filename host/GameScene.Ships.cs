@@ -107,11 +107,11 @@ public static partial class GameScene {
 		Make.Add<ChangeColor>(body);
 		Make.Add<ShotCharge>(body).Set("kickbackColor", Color.white);
 		Make.Add<Reload>(body);
-		Make.Add<ShootBullet>(body).Set("bulletPool", bulletPool).Set("mixerGroup", Assets.Group("Sfx"));
+		Make.Add<ShootBullet>(body).Set("bulletPool", bulletPool).Set("mixerGroup", Assets.Group("SFX"));
 		Make.Add<CheckForIndirectKill>(body);
 		Make.Add<ShowDeathEffect>(body).Set("explosionPrefabPath", "Prefabs/PlayerExplosion" + playerId);
 		Make.Add<FallIntoHole>(body).enabled = false;
-		Make.Add<PlayerDeath>(body).Set("mixerGroup", Assets.Group("Sfx"));
+		Make.Add<PlayerDeath>(body).Set("mixerGroup", Assets.Group("SFX"));
 		Make.Add<PlayerSpawn>(body);
 		Make.Add<PlayerGhost>(body).Set("ghostColor", new Color(1f, 1f, 1f, 0.33f));
 		Make.Add<TimedRespawn>(body).enabled = false;

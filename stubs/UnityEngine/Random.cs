@@ -5,6 +5,8 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random rng = new System.Random();
 
+		public static void InitState(int seed) { rng = new System.Random(seed); }
+
 		// Inclusive of 0 and 1, like Unity.
 		public static float value => rng.Next(0, (1 << 24) + 1) / (float)(1 << 24);
 

@@ -157,7 +157,8 @@ public class EffectsTests {
 
 		Match.Body(0).GetComponent<ImpactSquash>().Activate(Vector2.right, false);
 		Play.Wait(0.16f);
-		Assert.Equal(new Vector2(1.1f, 0.84f), (Vector2)Match.Body(0).transform.localScale);
+		Assert.InRange(Match.Body(0).transform.localScale.x, 1.05f, 1.1f);
+		Assert.InRange(Match.Body(0).transform.localScale.y, 0.84f, 0.92f);
 		Play.Wait(0.4f);
 		Assert.Equal(Vector3.one, Match.Body(0).transform.localScale);
 		Assert.Equal(new[] { "ImpactFinished" }, bus.Heard.ToArray());

@@ -332,10 +332,11 @@ public class LobbyTests {
 		// Turn right (D) until facing the bumper, and shoot it.
 		Rigidbody2D body = Find("PlayerQuad0/Player").GetComponent<Rigidbody2D>();
 		Input.SetKey(KeyCode.D, true);
-		while (body.rotation == 0f || body.rotation > 270f) {
+		for (int i = 0; i < 300 && (body.rotation == 0f || body.rotation > 270f); i++) {
 			Engine.Step();
 		}
 		Input.SetKey(KeyCode.D, false);
+		Assert.InRange(body.rotation, 1f, 270f);
 		Play.Key(KeyCode.E);
 		Play.Wait(1.2f);
 		Assert.True(OptionsShown(0));

@@ -10,7 +10,11 @@ public static class Play {
 	public static string DataDir;
 
 	public static void Start(string scene = Scenes.First) {
+		if (DataDir != null && Directory.Exists(DataDir)) {
+			Directory.Delete(DataDir, true);
+		}
 		DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		UnityEngine.Random.InitState(1);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
 		Scenes.Start(scene);
 		Engine.Errors.Clear();
