@@ -10,8 +10,7 @@ public static class Match {
 
 	// A custom game with the given rules (default: deadly bullets and walls, no shields) on sector 0's given stage.
 	public static void Start(int players = 2, string[] rules = null, int stage = 0, bool timed = false, Action<GameData> setup = null) {
-		Play.DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.DataDir);
+		Play.Fresh();
 		Scenes.Register();
 		Engine.Reset();
 		GameScene.TimedMode = timed;

@@ -10,14 +10,19 @@ public static class Play {
 	public static string DataDir;
 
 	public static void Start(string scene = Scenes.First) {
+		Fresh();
+		Scenes.Start(scene);
+		Engine.Errors.Clear();
+	}
+
+	// A new, empty save folder (the last one goes) and the same random draws every run.
+	public static void Fresh() {
 		if (DataDir != null && Directory.Exists(DataDir)) {
 			Directory.Delete(DataDir, true);
 		}
 		DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		UnityEngine.Random.InitState(1);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-		Scenes.Start(scene);
-		Engine.Errors.Clear();
+		UnityEngine.Random.InitState(1);
 	}
 
 	public static void Key(KeyCode key, float seconds = 0f) {

@@ -9,8 +9,7 @@ using Xunit;
 public class MatchRulesTests {
 	// A test scene: GameScene's objects with Testbed in place of ManageGameState and only the infinite mode running.
 	static Testbed StartTestbed(int sector, int stage, params string[] flags) {
-		Play.DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Play.DataDir);
+		Play.Fresh();
 		Scenes.Register();
 		Engine.RegisterScene("TestbedScene", () => {
 			GameScene.Build();
