@@ -34,7 +34,7 @@ public static class WaitingRoomScene {
 		}
 		Make.Add<TransitionManager>(quads);
 
-		Slide(Make.Text("Text", Make.Obj("StartPrompt", lobby), "shoot your target to start!").gameObject, 0f, -300f, 0.33f);
+		Screens.Slide(Make.Text("Text", Make.Obj("StartPrompt", lobby), "shoot your target to start!").gameObject, 0f, -300f, 0.33f);
 
 		GameObject timer = Make.Obj("LobbyTimer", lobby);
 		tk2dTextMesh countdown = Make.Text("Countdown", timer);
@@ -83,7 +83,7 @@ public static class WaitingRoomScene {
 		Button<OptionsBumper>(quad, "OptionsBumper", Bumper, new Vector2(40f, 200f), id, sfx).Set("optionsMenu", options);
 		ControlTutorial tutorial = BuildControlTutorial(quad, id, config);
 
-		Slide(quad, centre.x < 0f ? -800f : 800f, 0f, 0.5f);
+		Screens.Slide(quad, centre.x < 0f ? -800f : 800f, 0f, 0.5f);
 		FadeAudio fade = Make.Add<FadeAudio>(quad);
 		Make.Add<PlayerQuad>(quad).Set("playerId", id).Set("joinedMusic", Assets.Clip("joinedLoop" + id, 60f)).Set("mixerGroup", music)
 			.Set("playerSounds", sounds).Set("controlTutorial", tutorial);
@@ -106,7 +106,7 @@ public static class WaitingRoomScene {
 		Make.Add<BasicMenuOption>(Make.Text("Close", list, "back to the lobby").gameObject);
 		Make.Add<BasicMenuOption>(Make.Text("Controls", list, "controls").gameObject);
 		Cursor(list);
-		Slide(list, 0f, -600f, 0.25f);
+		Screens.Slide(list, 0f, -600f, 0.25f);
 		Make.Add<MenuOptionManager>(list).Set("playerId", id).Set("playerSounds", sounds);
 		Make.Add<TransitionManager>(menu);
 		return Make.Add<PlayerOptionsMenu>(menu).Set("playerId", id);
@@ -116,7 +116,7 @@ public static class WaitingRoomScene {
 	// aim style, the last row's second option restores the defaults. A remap option clears the same control from its group.
 	private static void BuildControlsMenu(GameObject container, int id, PlayerConfig config, GenericPlayerSoundManager sounds) {
 		GameObject menu = Make.Obj("ControlsMenu", container);
-		Slide(Make.Text("Title", menu, "controls").gameObject, 0f, 600f, 0.25f);
+		Screens.Slide(Make.Text("Title", menu, "controls").gameObject, 0f, 600f, 0.25f);
 		Make.Sprite("DividerLine", menu, "dividerLine");
 
 		GameObject modern = Make.Obj("ModernMenuOptions", menu);
@@ -236,7 +236,7 @@ public static class WaitingRoomScene {
 		Make.Text("CurrentAimStyle", style);
 		Make.Text("AltAimStyle", style);
 		ButtonIcon toggle = Prompt(style, "Switch", C.InputActions.Menu2, id);
-		Slide(card, 0f, -700f, 0.33f);
+		Screens.Slide(card, 0f, -700f, 0.33f);
 		return Make.Add<ControlTutorial>(card).Set("playerConfig", config).Set("modernAimButton", aim).Set("turnLButton", left)
 			.Set("turnRButton", right).Set("switchAimButton", toggle);
 	}
@@ -264,12 +264,5 @@ public static class WaitingRoomScene {
 		GameObject guard = Make.Obj(name, guards, x, y);
 		guard.tag = "BulletGuard";
 		Make.Add<BoxCollider2D>(guard).size = new Vector2(width, height);
-	}
-
-	// Enters from (dx, dy) away over the given seconds and exits back there.
-	private static Transition Slide(GameObject go, float dx, float dy, float seconds) {
-		Make.Add<Move>(go);
-		return Make.Add<Transition>(go).Set("offscreenPosition", new Vector2(dx, dy)).Set("moveDuration", seconds)
-			.Set("moveInEaseType", Interpolate.EaseType.EaseOutCubic).Set("moveOutEaseType", Interpolate.EaseType.EaseInCubic);
 	}
 }
