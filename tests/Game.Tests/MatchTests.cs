@@ -192,6 +192,27 @@ public class MatchTests {
 	}
 
 	[Fact]
+	public void InTimedModeARevivedShipThrustsAndADroppedInPlayerEntersAtOnceAndShoots() {
+		Match.Start(timed: true, setup: d => d.TimeLimit = 30f);
+		Match.ToRunning();
+		Match.ZeroShootsOne();
+		Play.Wait(4f);
+		Assert.True(Match.Ship(1).GetComponent<PolygonCollider2D>().enabled);
+		Vector3 revived = Match.Ship(1).transform.position;
+		Play.Key(KeyCode.T, 1f);
+		Assert.True(Vector3.Distance(revived, Match.Ship(1).transform.position) > 100f);
+
+		Play.Key(KeyCode.O);
+		Play.Wait(3f);
+		Assert.True(GameData.Instance.IsPlayerEnabled(2));
+		Assert.True(Match.Visible(2));
+		Play.Key(KeyCode.O);
+		Play.Wait(1f);
+		Assert.Equal(1f, StatTracker.Instance.GetStat(2, "ShotsFired"));
+		Match.NoErrors();
+	}
+
+	[Fact]
 	public void TheHudShowsNamesDeathColoursAndDropInPromptsAndASelectPressDropsAPlayerIn() {
 		Match.Start();
 		Match.ToRunning();
@@ -212,6 +233,19 @@ public class MatchTests {
 		Assert.True(Match.Visible(2));
 		Assert.Equal(new Vector3(-400f, -300f, 0f), Match.Ship(2).transform.position);
 		Assert.Equal(C.PlayerColors[1], Match.Text("Game/GameHUD/PlayerHUD1/PlayerName").color);
+
+		// one shot on the dropped-in ship (below player 0) is one defeat
+		InControl.InputDevice pad = ShipTests.PadForPlayerZero();
+		try {
+			ShipTests.Aim(pad, 0f, -1f);
+			Play.Wait(0.6f);
+			pad.SetControlState(InControl.InputControlType.Action3, 1f);
+			Play.Wait(2f);
+		} finally {
+			ShipTests.Release(pad);
+		}
+		Assert.False(Match.Visible(2));
+		Assert.Equal(1f, StatTracker.Instance.GetStat(2, "Defeats"));
 		Match.NoErrors();
 	}
 

@@ -7,18 +7,18 @@ using Xunit;
 public class ShipTests {
 	// Player 0 picks up a PS4 pad (in the round, after the intro was dismissed from the keyboard); it aims with the left
 	// stick (modern aim), thrusts with Action1 and shoots with Action3.
-	private static InputDevice PadForPlayerZero() {
+	internal static InputDevice PadForPlayerZero() {
 		InputDevice pad = C.Player0PS4Controller;
 		InputManager.AttachDevice(pad);
 		return pad;
 	}
 
-	private static void Aim(InputDevice pad, float x, float y) {
+	internal static void Aim(InputDevice pad, float x, float y) {
 		pad.SetControlState(InputControlType.LeftStickX, x);
 		pad.SetControlState(InputControlType.LeftStickY, y);
 	}
 
-	private static void Release(InputDevice pad) {
+	internal static void Release(InputDevice pad) {
 		foreach (InputControlType c in new[] { InputControlType.LeftStickX, InputControlType.LeftStickY, InputControlType.Action1, InputControlType.Action3 }) {
 			pad.SetControlState(c, 0f);
 		}
@@ -156,7 +156,10 @@ public class ShipTests {
 
 		Match.Start(rules: new[] { "bounce bullet", "deadly walls", "naked" });
 		Match.ToRunning();
-		Match.ZeroShootsOne();
+		Play.Key(KeyCode.E);
+		Play.Wait(0.5f);
+		Assert.Equal(C.BulletType.Bouncy, FlyingBullets().Single().BulletType);
+		Play.Wait(1.4f);
 		Assert.True(Match.Visible(1));
 		Assert.True(Match.Ship(1).transform.position.x > 450f);
 		Assert.Equal(0f, StatTracker.Instance.GetStat(1, "Defeats"));

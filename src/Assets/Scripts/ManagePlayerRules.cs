@@ -34,6 +34,7 @@ public class ManagePlayerRules : MonoBehaviour {
 		GetComponent<ManageSyncSpeed>().enabled = false;
 		GetComponent<SyncShoot>().enabled = false;
 		GetComponent<ShootBullet>().SyncShotsEnabled = false;
+		GetComponent<ShootBullet>().BulletType = C.BulletType.Deadly;
 		GetComponent<ShowSyncMarker>().enabled = false;
 		GetComponent<FallIntoHole>().enabled = false;
 		GetComponent<SpawnHole>().enabled = false;
@@ -62,8 +63,10 @@ public class ManagePlayerRules : MonoBehaviour {
 	public void EnableRule(string rule) {
 		if(rule == "deadly bullet") {
 			GetComponentInParent<HandleBulletHit>().CollisionResponse = C.BulletCollisionResponse.Die;
+			GetComponent<ShootBullet>().BulletType = C.BulletType.Deadly;
 		} else if(rule == "bounce bullet") {
 			GetComponentInParent<HandleBulletHit>().CollisionResponse = C.BulletCollisionResponse.Knockback;
+			GetComponent<ShootBullet>().BulletType = C.BulletType.Bouncy;
 		} else if (rule == "sync thrust") {
 			GetComponent<SyncThrust>().enabled = true;
 			GetComponent<ShowSyncMarker>().enabled = true;

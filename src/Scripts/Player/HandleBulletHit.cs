@@ -11,6 +11,7 @@ public class HandleBulletHit : MonoBehaviour
 	#region CACHED VARIABLES
 	PlayerDeath playerDeath;
 	AudioSource audioSource;
+	PlayerCollision playerCollision;	// the one subscribed to: a deactivated ship's parent lookup finds nothing
 	[SerializeField] AudioClip knockbackClip;
 	#endregion
 
@@ -25,7 +26,7 @@ public class HandleBulletHit : MonoBehaviour
 	#region EVENT REGISTRATION
 	void OnEnable ()
 	{
-		PlayerCollision playerCollision = GetComponentInParent<PlayerCollision>();
+		playerCollision = GetComponentInParent<PlayerCollision>();
 		if (playerCollision != null)
 		{
 			playerCollision.OnBulletHit += HandleBulletCollision;
@@ -34,7 +35,6 @@ public class HandleBulletHit : MonoBehaviour
 
 	void OnDisable ()
 	{
-		PlayerCollision playerCollision = GetComponentInParent<PlayerCollision>();
 		if (playerCollision != null)
 		{
 			playerCollision.OnBulletHit -= HandleBulletCollision;

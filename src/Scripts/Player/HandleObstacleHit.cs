@@ -12,6 +12,7 @@ public class HandleObstacleHit : MonoBehaviour
 	PlayerThrust playerThrust;
 	PlayerDeath playerDeath;
 	AudioSource audioSource;
+	PlayerCollision playerCollision;	// the one subscribed to: a deactivated ship's parent lookup finds nothing
 	[SerializeField] AudioClip bounceClip;
 	#endregion
 
@@ -27,7 +28,7 @@ public class HandleObstacleHit : MonoBehaviour
 	#region EVENT REGISTRATION
 	void OnEnable ()
 	{
-		PlayerCollision playerCollision = GetComponentInParent<PlayerCollision>();
+		playerCollision = GetComponentInParent<PlayerCollision>();
 		if (playerCollision != null)
 		{
 			playerCollision.OnObstacleHit += HandleObstacleCollision;
@@ -37,7 +38,6 @@ public class HandleObstacleHit : MonoBehaviour
 
 	void OnDisable ()
 	{
-		PlayerCollision playerCollision = GetComponentInParent<PlayerCollision>();
 		if (playerCollision != null)
 		{
 			playerCollision.OnObstacleHit -= HandleObstacleCollision;

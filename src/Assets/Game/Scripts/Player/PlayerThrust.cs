@@ -100,6 +100,11 @@ public class PlayerThrust : MonoBehaviour
 			cloneShip.OnHatchFinished += HandlePlayerSpawn;
 		}
 		
+		PlayerGhost ghost = GetComponent<PlayerGhost>();
+		if (ghost != null) {
+			ghost.OnGhostAppearance += HandleGhostAppearance;
+		}
+		
 		if (playerInput != null) {	
 			playerInput.OnAction1IsPressed += HandleAction1IsPressed;
 			playerInput.OnAction1Released += HandleAction1Released;
@@ -140,6 +145,11 @@ public class PlayerThrust : MonoBehaviour
 		if (cloneShip != null) {
 			cloneShip.OnCloneDeath -= HandlePlayerDeath;
 			cloneShip.OnHatchFinished -= HandlePlayerSpawn;
+		}
+		
+		PlayerGhost ghost = GetComponent<PlayerGhost>();
+		if (ghost != null) {
+			ghost.OnGhostAppearance -= HandleGhostAppearance;
 		}
 		
 		if (playerInput != null) {
@@ -251,6 +261,12 @@ public class PlayerThrust : MonoBehaviour
 	}
 	
 	private void HandlePlayerSpawn()
+	{
+		canMove = true;
+	}
+	
+	// A timed-mode ghost may move but not fire (PlayerGhost), and keeps moving once revived
+	private void HandleGhostAppearance(PlayerGhost ghost)
 	{
 		canMove = true;
 	}

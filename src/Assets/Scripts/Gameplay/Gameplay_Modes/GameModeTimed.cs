@@ -146,6 +146,10 @@ public class GameModeTimed : GameMode
     public override void HandlePlayerDropIn(int playerId)
     {
         players[playerId].GetComponentInChildren<TimedRespawn>().enabled = true;
+        // one round a match: the queued player is added and spawned now, as StartRound does for the others
+        gameData.AddQueuedPlayers();
+        players[playerId].GetComponentInChildren<PlayerData>().RefreshSpawnPoint();
+        players[playerId].GetComponentInChildren<PlayerSpawn>().Spawn();
         base.HandlePlayerDropIn(playerId);
     }
 }
