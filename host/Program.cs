@@ -3,7 +3,7 @@ using System.Globalization;
 using UnityEngine;
 
 // The start: loads the first scene and runs the frame loop, reading one command a line from standard input:
-//   KEY [SECONDS]  hold that KeyCode (one frame when no time is given)
+//   KEY[+KEY...] [SECONDS]  hold those KeyCodes together (one frame when no time is given)
 //   wait SECONDS   run frames
 //   look           print the name and text of every text on screen (active, shown, not faded, moved or shrunk out)
 public static class Program {
@@ -23,7 +23,7 @@ public static class Program {
 			return;
 		}
 		float seconds = words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 0f;
-		KeyCode key;
+		string[] names = words[0].Split('+');
 		if (words[0] == "wait") {
 			Engine.Run(seconds);
 		} else if (words[0] == "look") {
@@ -35,14 +35,15 @@ public static class Program {
 					Console.WriteLine(mesh.name + ": " + mesh.text);
 				}
 			}
-		} else if (Enum.TryParse(words[0], true, out key)) {
-			Input.SetKey(key, true);
+		} else if (Array.TrueForAll(names, name => Enum.TryParse(name, true, out KeyCode _))) {
+			KeyCode[] keys = Array.ConvertAll(names, name => Enum.Parse<KeyCode>(name, true));
+			Array.ForEach(keys, key => Input.SetKey(key, true));
 			if (seconds > 0f) {
 				Engine.Run(seconds);
 			} else {
 				Engine.Step();
 			}
-			Input.SetKey(key, false);
+			Array.ForEach(keys, key => Input.SetKey(key, false));
 		} else {
 			Console.WriteLine("unknown command: " + line);
 		}

@@ -231,11 +231,9 @@ public class LobbyTests {
 	public void APadPlayerSwitchesAimRemapsShootingOntoThrustAndRestoresTheDefaults() {
 		Play.Start(WaitingRoomScene.Name);
 		InputDevice pad = C.Player0PS4Controller;
-		InputManager.AttachDevice(pad);
-		Play.Wait(0.1f);
-		// Arrive in the lobby with the pad plugged in, as from the menus.
-		Engine.LoadScene(WaitingRoomScene.Name);
 		Play.Wait(0.6f);
+		InputManager.AttachDevice(pad);	// plugged in while the lobby is up
+		Play.Wait(0.1f);
 		Press(pad, InputControlType.Action1);
 		Press(pad, InputControlType.Action1);
 		Play.Wait(0.4f);

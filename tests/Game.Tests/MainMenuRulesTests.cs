@@ -267,9 +267,7 @@ public class MainMenuRulesTests : IDisposable {
 		Press(KeyCode.S, KeyCode.S, KeyCode.E);
 		Play.Wait(1.5f);
 		Cycle(KeyCode.D, KeyCode.D);
-		Input.SetKey(KeyCode.X, true);
-		Press(KeyCode.Escape);
-		Input.SetKey(KeyCode.X, false);
+		Program.Run("X+Escape");	// misc 2 and pause together
 		Play.Wait(1f);
 		Assert.Equal(1, Data.SectorNumber);
 		Assert.Null(GameObject.Find("SectorCarousel"));
@@ -280,9 +278,7 @@ public class MainMenuRulesTests : IDisposable {
 		Play.Wait(1f);
 		Assert.Null(GameObject.Find("StageCarousel"));
 		Assert.Equal("StageSelectMenu", CurrentMenu);
-		Input.SetKey(KeyCode.X, true);
-		Press(KeyCode.Escape);
-		Input.SetKey(KeyCode.X, false);
+		Program.Run("X+Escape");	// misc 2 and pause together
 		Play.Wait(1f);
 		Cycle(KeyCode.D);
 		Assert.Equal("sector e", FocusedItem("StageCarousel"));

@@ -236,6 +236,18 @@ public class PlayerConfigManager : Singleton<PlayerConfigManager>
     {
         yield return new WaitForSeconds(delay);
         MapConfigCacheAcrossDeviceStyles(index);
+
+        // an enabled PlayerConfig took its controls from the cache before the device changed
+        InputControlType[] mapped = configCaches[index].inputControlTypes;
+        InputControlType pause = mapped[(int)C.InputActions.Pause], back = mapped[(int)C.InputActions.Back];
+        foreach (PlayerConfig config in FindObjectsOfType<PlayerConfig>())
+        {
+            if (config.PlayerId == index)
+            {
+                config.Pause = pause;
+                config.Back = back;
+            }
+        }
     }
 
     private void MapConfigCacheAcrossDeviceStyles(int index)

@@ -197,7 +197,7 @@ public class OptionsMenu : Menu
 		float displayLevel = 0f;
 
 		dbLevel = (music + 80f) / 80f;
-		displayLevel = (Mathf.Pow(10, dbLevel - 1) / 0.9f) - 0.1f;
+		displayLevel = (Mathf.Pow(10, dbLevel - 1) - 0.1f) / 0.9f;
 		musicVolSlider.InitSliderValue(displayLevel);
 	}
 
@@ -207,7 +207,7 @@ public class OptionsMenu : Menu
 		float displayLevel = 0f;
 
 		dbLevel = (sfx + 80f) / 80f;
-		displayLevel = (Mathf.Pow(10, dbLevel - 1) / 0.9f) - 0.1f;
+		displayLevel = (Mathf.Pow(10, dbLevel - 1) - 0.1f) / 0.9f;
 		sfxVolSlider.InitSliderValue(displayLevel);
 	}
 
