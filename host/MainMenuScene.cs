@@ -96,14 +96,14 @@ public static partial class MainMenuScene {
 		}
 		GameObject go = Make.Sprite(char.ToUpper(title[0]) + title.Substring(1), options, "menuIcon_" + title).gameObject;
 		go.transform.localPosition = new Vector3(0f, y, 0f);
-		Make.Text("Title", go, title).transform.localPosition = new Vector3(80f, 0f, 0f);
+		Appear(Make.Text("Title", go, title).gameObject, 0f, 0f, fade: 0.16f).transform.localPosition = new Vector3(80f, 0f, 0f);
 		if (unlock != null) {
 			GameObject badge = Make.Sprite("NewIcon", go, "newIcon").gameObject;
 			badge.transform.localPosition = new Vector3(-30f, 20f, 0f);
 			Appear(badge, 0f, 0f, fade: 0.16f);
 			Make.Add<NewIcon>(badge).Set("associatedUnlock", unlock);
-			Make.Add<TransitionManager>(go);
 		}
+		Make.Add<TransitionManager>(go);
 		Make.Add<Scale>(go);
 		Appear(go, 0f, 0f, fade: 0.16f, scale: 0.16f);
 		FinishOption<MainMenuOption>(go, msgName, msgValue).Set("FocusScale", new Vector2(1.2f, 1.2f)).Set("UnfocusScale", Vector2.one);
@@ -187,7 +187,7 @@ public static partial class MainMenuScene {
 		button.transform.localPosition = new Vector3(600f, -450f, 0f);
 		Make.Text("Key", button);
 		Make.Add<ButtonIcon>(button).Set("action", C.InputActions.Back);
-		Appear(button, 0f, 0f, fade: 0.16f);
+		FadeIcon(button);
 		FinishMenu<CreditsMenu>(menu, Panel.State.Hidden, Prompt.Back);
 	}
 
@@ -273,8 +273,8 @@ public static partial class MainMenuScene {
 		GameObject overlay = Make.Obj("PauseOverlay");
 		GameObject background = Make.Sprite("Background", overlay, "pauseOverlay").gameObject;
 		Appear(background, 0f, 0f, fade: 0.16f, pauseImmune: true).Set("onscreenAlpha", 0.66f);
-		Appear(ButtonIconObject("SelectIcon", overlay, C.InputActions.Select), 0f, 0f, fade: 0.16f, pauseImmune: true).transform.localPosition = new Vector3(-100f, -300f, 0f);
-		Appear(ButtonIconObject("BackIcon", overlay, C.InputActions.Back), 0f, 0f, fade: 0.16f, pauseImmune: true).transform.localPosition = new Vector3(100f, -300f, 0f);
+		FadeIcon(ButtonIconObject("SelectIcon", overlay, C.InputActions.Select), true).transform.localPosition = new Vector3(-100f, -300f, 0f);
+		FadeIcon(ButtonIconObject("BackIcon", overlay, C.InputActions.Back), true).transform.localPosition = new Vector3(100f, -300f, 0f);
 		Make.Add<TransitionManager>(overlay);
 		Make.Add<PauseOverlay>(overlay);
 	}
@@ -283,6 +283,14 @@ public static partial class MainMenuScene {
 		GameObject icon = Make.Sprite(name, parent, "key_small").gameObject;
 		Make.Text("Key", icon);
 		Make.Add<ButtonIcon>(icon).Set("action", action);
+		return icon;
+	}
+
+	// A button icon (sprite with its "Key" text) that fades in and out with both.
+	public static GameObject FadeIcon(GameObject icon, bool pauseImmune = false) {
+		Appear(icon, 0f, 0f, fade: 0.16f, pauseImmune: pauseImmune);
+		Appear(icon.transform.FindChild("Key").gameObject, 0f, 0f, fade: 0.16f, pauseImmune: pauseImmune);
+		Make.Add<TransitionManager>(icon);
 		return icon;
 	}
 
