@@ -34,7 +34,7 @@ public static class WaitingRoomScene {
 		}
 		Make.Add<TransitionManager>(quads);
 
-		Screens.Slide(Make.Text("Text", Make.Obj("StartPrompt", lobby), "shoot your target to start!").gameObject, 0f, -300f, 0.33f);
+		Screens.Slide(Make.Text("Text", Make.Obj("StartPrompt", lobby), "shoot your target to start!").gameObject, 0f, -600f, 0.33f);
 
 		GameObject timer = Make.Obj("LobbyTimer", lobby);
 		tk2dTextMesh countdown = Make.Text("Countdown", timer);
@@ -106,7 +106,7 @@ public static class WaitingRoomScene {
 		Make.Add<BasicMenuOption>(Make.Text("Close", list, "back to the lobby").gameObject);
 		Make.Add<BasicMenuOption>(Make.Text("Controls", list, "controls").gameObject);
 		Cursor(list);
-		Screens.Slide(list, 0f, -600f, 0.25f);
+		Screens.Slide(list, 0f, -900f, 0.25f);
 		Make.Add<MenuOptionManager>(list).Set("playerId", id).Set("playerSounds", sounds);
 		Make.Add<TransitionManager>(menu);
 		return Make.Add<PlayerOptionsMenu>(menu).Set("playerId", id);
@@ -116,7 +116,7 @@ public static class WaitingRoomScene {
 	// aim style, the last row's second option restores the defaults. A remap option clears the same control from its group.
 	private static void BuildControlsMenu(GameObject container, int id, PlayerConfig config, GenericPlayerSoundManager sounds) {
 		GameObject menu = Make.Obj("ControlsMenu", container);
-		Screens.Slide(Make.Text("Title", menu, "controls").gameObject, 0f, 600f, 0.25f);
+		Screens.Slide(Make.Text("Title", menu, "controls").gameObject, 0f, 900f, 0.25f);
 		Make.Sprite("DividerLine", menu, "dividerLine");
 
 		GameObject modern = Make.Obj("ModernMenuOptions", menu);
@@ -236,7 +236,7 @@ public static class WaitingRoomScene {
 		Make.Text("CurrentAimStyle", style);
 		Make.Text("AltAimStyle", style);
 		ButtonIcon toggle = Prompt(style, "Switch", C.InputActions.Menu2, id);
-		Screens.Slide(card, 0f, -700f, 0.33f);
+		Screens.Slide(card, 0f, -900f, 0.33f);
 		return Make.Add<ControlTutorial>(card).Set("playerConfig", config).Set("modernAimButton", aim).Set("turnLButton", left)
 			.Set("turnRButton", right).Set("switchAimButton", toggle);
 	}
