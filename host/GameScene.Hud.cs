@@ -16,6 +16,7 @@ public static partial class GameScene {
 		GameObject button = Make.Sprite("ResumeButton", overlay, "key_default").gameObject;
 		button.transform.localPosition = new Vector3(600f, -480f, 0f);
 		Make.Text("Key", button);
+		MainMenuScene.FadeIcon(button, true);
 		Make.Add<ButtonIcon>(button).Set("action", C.InputActions.Pause);
 		Make.Add<PauseOverlay>(overlay);
 		Make.Add<PauseNotifier>(Make.Obj("PauseNotifier"));
@@ -116,7 +117,7 @@ public static partial class GameScene {
 
 	private static void StandardTracker(GameObject trackers, int id, GameObject marker, GenericPlayerSoundManager sounds) {
 		GameObject tracker = Make.Obj("StandardScoreTracker", trackers, 0f, -40f);
-		GameObject note = Make.Obj("RoundWinNotification", tracker, 0f, 0f);
+		GameObject note = Make.Obj("RoundWinNotification", tracker, 0f, HudPositions[id].y > 0f ? 200f : -200f);
 		Make.Sprite("Background", note, "notificationBackground").color = C.PlayerColors[id];
 		Make.Text("Text", note, "round win!");
 		Make.Add<ShowNotification>(note).Set("shownPosition", new Vector2(HudPositions[id].x, HudPositions[id].y > 0f ? 330f : -330f)).Set("showDuration", 1.5f);
