@@ -16,6 +16,20 @@ public static class Assets {
 			mixer.AddSnapshot("Lowpass");
 			mixer.DeclareFloat("musicVol", 0f);
 			mixer.DeclareFloat("sfxVol", 0f);
+			// FadeAudio's music layers ("[name]Vol"): silent until faded in (menus, panels, lobby, quads, the match's loops, drumrolls)
+			foreach (string layer in new[] { "MainMenu", "OptionsMenu", "CreditsMenu", "CustomMenu", "FavesMenu", "SavesMenu", "CreateFaveMenu",
+				"EditFaveMenu", "StageSelectMenu", "PartyMenu", "PresetMenu", "Lobby", "BgLoops", "Drumroll" }) {
+				mixer.DeclareFloat(layer + "Vol", -80f);
+			}
+			for (int i = 0; i < 4; i++) {
+				mixer.DeclareFloat("Panel" + i + "Vol", -80f);
+				mixer.DeclareFloat("PlayerQuad" + i + "Vol", -80f);
+				for (int j = 0; j < 4; j++) {
+					mixer.DeclareFloat("Player" + i + "Loop" + j + "Vol", -80f);
+				}
+			}
+			// sudden death's music: turned full up when it triggers (TriggerSuddenDeath), then only faded out
+			mixer.DeclareFloat("SuddenDeathVol", 0f);
 			return mixer;
 		});
 	}

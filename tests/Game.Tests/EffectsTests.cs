@@ -25,7 +25,7 @@ public class EffectsTests {
 		Shoot(0);
 		Play.Wait(1f);
 		Assert.Equal(0f, Volume("Player0Loop0"));
-		Assert.Equal(float.NaN, Volume("Player1Loop0"));
+		Assert.Equal(-80f, Volume("Player1Loop0"));
 
 		// three rounds to win: the second win is two layers on (the layer before it goes out, the first stays)
 		Play.Wait(2f);
