@@ -73,15 +73,15 @@ public class RulesetTests {
 		RuleManager rules = StartWithUnlocks();
 		rules.RefreshChaosBags();
 		bool extraSeen = false;
-		for (int cycle = 0; cycle < 10; cycle++) {
+		for (int cycle = 0; cycle < 250; cycle++) {	// a thousand draws: no group twice (the extras once added a second wall/bullet/hull rule)
 			var cores = new List<string>();
 			for (int i = 0; i < Core.Length; i++) {
 				string[] r = Signals(rules.GenerateChaosRuleset());
 				cores.Add(r[0]);
 				Assert.Equal(r.Length, r.Distinct().Count());
-				Assert.True(CountOf(r, "deadly bullet", "bounce bullet") >= 1);
-				Assert.True(CountOf(r, "deadly walls", "bounce walls") >= 1);
-				Assert.True(CountOf(r, "naked", "shielded") >= 1);
+				Assert.Equal(1, CountOf(r, "deadly bullet", "bounce bullet"));
+				Assert.Equal(1, CountOf(r, "deadly walls", "bounce walls"));
+				Assert.Equal(1, CountOf(r, "naked", "shielded"));
 				Assert.Equal(0, CountOf(r, Locked));
 				if (r[0] == "zoom walls") {
 					Assert.Contains("deadly walls", r);	// its dependency

@@ -668,7 +668,7 @@ public class RuleManager : Singleton<RuleManager>
 				}
 			}
 			
-			if(!chosenRule.Locked || unlockManager.IsRuleUnlocked(chosenRule.Signal))
+			if(!IsRuleMandatory(chosenRule) && (!chosenRule.Locked || unlockManager.IsRuleUnlocked(chosenRule.Signal)))
 			{
 				if(!ruleset.Contains(chosenRule) && !exclusions.Contains(chosenRule))
 				{
