@@ -112,7 +112,9 @@ public static partial class GameScene {
 		CircleCollider2D pull = Make.Add<CircleCollider2D>(well);
 		pull.radius = 180f;
 		pull.isTrigger = true;
-		Make.Add<Scale>(Make.Sprite("HoleIndicators", hole, "holeIndicators").gameObject);
+		GameObject indicators = Make.Sprite("HoleIndicators", hole, "holeIndicators").gameObject;
+		Make.Add<Scale>(indicators);
+		Make.Add<Transition>(indicators).Set("scaleDuration", 0.33f).Set("scaleInEaseType", Interpolate.EaseType.EaseOutBack);
 		Make.Sprite("SpawnPoint", hole, "holeSpawnPoint");
 	}
 

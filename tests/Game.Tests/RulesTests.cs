@@ -256,6 +256,24 @@ public class MatchRulesTests {
 	}
 
 	[Fact]
+	public void HolesKeepOpeningAndSwallowingShipsAfterTheFirstOnesCollapse() {
+		StartTestbed(0, 0, "holes");
+		HoleManager holes = GameObject.Find("Game/HolePool").GetComponent<HoleManager>();
+		for (int id = 1; id < 4; id++) {
+			float crashes = StatTracker.Instance.GetStat(id, "Crashes");
+			holes.SpawnHole(new Vector2(0f, 0f));
+			Play.Wait(0.5f);
+			Place(id, 0f, 0f, 0f);
+			Play.Wait(1f);
+			Assert.False(Alive(id));	// swallowed
+			Assert.Equal(crashes + 1f, StatTracker.Instance.GetStat(id, "Crashes"));
+			Play.Wait(4f);
+			Assert.Empty(Active("Game/HolePool"));	// shrunk away: the next hole reuses it
+		}
+		Play.NoErrors();
+	}
+
+	[Fact]
 	public void DeadlyWallsKillBounceWallsBounceShipsAndZoomWallsGrowASecondAfterEachShot() {
 		StartTestbed(0, 0);
 		float crashes = StatTracker.Instance.GetStat(0, "Crashes");
