@@ -9,7 +9,10 @@ using UnityEngine;
 public static class Program {
 	public static int Main(string[] args) {
 		Engine.SceneLoading += name => Console.WriteLine("[scene] " + name);
-		Scenes.Start();
+		if (args.Length > 0) {	// a scene to start from instead of the splash screen; the test bed takes the rest as its flags
+			TestbedScene.Flags = args[1..];
+		}
+		Scenes.Start(args.Length > 0 ? args[0] : Scenes.First);
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) {
 			Run(line.Trim());

@@ -11,6 +11,7 @@ public static class Scenes {
 		Engine.RegisterScene("MainMenuScene", MainMenuScene.Build);
 		Engine.RegisterScene("WaitingRoomScene", WaitingRoomScene.Build);
 		Engine.RegisterScene("GameScene", GameScene.Build);
+		Engine.RegisterScene(TestbedScene.Name, TestbedScene.Build);
 		MainMenuScene.Register();
 		WaitingRoomScene.Register();
 		GameScene.Register();

@@ -180,19 +180,15 @@ public class EffectsTests {
 
 	[Fact]
 	public void ShipsThrustingSlowTimeStickyLinesSplatAndTheBackgroundShows() {
-		// players 0 and 2 thrust side by side along the top and the bottom; the slow motion is joined the way Testbed does
-		Match.Start(3, new[] { "deadly bullet", "deadly walls", "naked", "sticky lines" });
-		Match.ToRunning();
-		SloMoManager sloMo = GameObject.Find("Game").GetComponent<SloMoManager>();
-		sloMo.AddPlayer(Match.Ship(0));
-		sloMo.AddPlayer(Match.Ship(2));
+		// on the test bed (its slow motion counts all four ships), players 0 and 2 thrust along the top and the bottom
+		MatchRulesTests.StartTestbed(0, 0, "stickyLines");
 		Input.SetKey(KeyCode.W, true);
 		Input.SetKey(KeyCode.I, true);
-		Play.Wait(0.8f);
-		Assert.Equal(0.5f, Time.timeScale);
-		Input.SetKey(KeyCode.W, false);
-		Play.Wait(0.8f);
+		Play.Wait(0.7f);
 		Assert.Equal(0.75f, Time.timeScale);
+		Input.SetKey(KeyCode.W, false);
+		Play.Wait(0.7f);
+		Assert.Equal(0.875f, Time.timeScale);
 		Input.SetKey(KeyCode.I, false);
 		Play.Wait(0.8f);
 		Assert.Equal(1f, Time.timeScale);

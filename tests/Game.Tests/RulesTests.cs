@@ -7,27 +7,12 @@ using Xunit;
 // Jobs 2-7: the rules in a match — per-match application, ship rules, spawned rules, walls and stage rules, Betty, and
 // the test bed. Most mechanics run on the test bed (GameScene with Testbed on Game, infinite rounds, rules from its flags).
 public class MatchRulesTests {
-	// A test scene: GameScene's objects with Testbed in place of ManageGameState and only the infinite mode running.
-	static Testbed StartTestbed(int sector, int stage, params string[] flags) {
-		Play.Fresh();
-		Scenes.Register();
-		Engine.RegisterScene("TestbedScene", () => {
-			GameScene.Build();
-			GameObject game = GameObject.Find("Game");
-			UnityEngine.Object.DestroyImmediate(game.GetComponent<ManageGameState>());
-			UnityEngine.Object.DestroyImmediate(game.GetComponent<ManageGameRules>());	// a test scene keeps its hole pool on
-			foreach (GameMode mode in game.GetComponents<GameMode>()) {
-				mode.enabled = false;
-			}
-			Make.Add<GameModeInfinite>(game);
-			Testbed bed = Make.Add<Testbed>(game).Set("testSector", sector).Set("testStage", stage);
-			foreach (string flag in flags) {
-				bed.Set(flag, true);
-			}
-		});
-		Engine.Reset();
-		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Managers/PlayerAudioManager")).name = "PlayerAudioManager";
-		Engine.LoadScene("TestbedScene");
+	// The host's test bed on the given sector and stage with the given flags.
+	internal static Testbed StartTestbed(int sector, int stage, params string[] flags) {
+		TestbedScene.Sector = sector;
+		TestbedScene.Stage = stage;
+		TestbedScene.Flags = flags;
+		Play.Start(TestbedScene.Name);
 		Play.Wait(2f);	// load wait, stage transition, round start, ships scaled in
 		Engine.Errors.Clear();
 		return GameObject.Find("Game").GetComponent<Testbed>();
