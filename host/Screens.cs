@@ -1,18 +1,21 @@
 using UnityEngine;
 
 // Screens that no scene of the game loads any more (the older results, points and ready-up screen, the podium bar,
-// the older stage select, the quit prompt), laid out the way their scenes held them, so each can be loaded and driven.
+// the older stage select, the quit prompt, the rule exemption carousel), laid out the way their scenes held them, so
+// each can be loaded and driven.
 public static class Screens {
 	public const string Standings = "StandingsScreen";
 	public const string Podium = "PodiumScreen";
 	public const string StageSelect = "StageSelectScreen";
 	public const string Quit = "QuitScreen";
+	public const string Exemptions = "ExemptionScreen";
 
 	public static void Register() {
 		Engine.RegisterScene(Standings, BuildStandings);
 		Engine.RegisterScene(Podium, BuildPodium);
 		Engine.RegisterScene(StageSelect, BuildStageSelect);
 		Engine.RegisterScene(Quit, BuildQuit);
+		Engine.RegisterScene(Exemptions, BuildExemptions);
 		Engine.RegisterPrefab("Prefabs/UI/Stage Select/StageThumbnail", () => {
 			GameObject thumbnail = Make.Sprite("StageThumbnail", null, "stageThumbnail").gameObject;
 			thumbnail.GetComponent<tk2dSprite>().scale = new Vector3(400f, 300f, 1f);
@@ -176,5 +179,43 @@ public static class Screens {
 		Make.Sprite("Button", quit, "button_back");
 		Make.Text("PromptText", quit, "quit");
 		Make.Add<QuitMessage>(quit);
+	}
+
+	// The rule exemption carousel: an expandable option (RuleCarouselMenuOption) whose divider lines part, once it is
+	// focused, to show its content, a FancyCarousel of every rule's ExemptionCarouselItem (name, icon, strikethrough);
+	// left/right turns it, select exempts the middle rule from random rulesets or takes the exemption back.
+	public static void BuildExemptions() {
+		Messenger();
+		GenericPlayerSoundManager sounds = Make.Add<GenericPlayerSoundManager>(Make.Obj("PlayerSounds"))
+			.Set("playerClips", Assets.Clips("menuBlip", 4, 0.1f)).Set("mixerGroup", Assets.Group("SFX"));
+		GameObject menu = Make.Obj("ExemptionMenu");
+		GameObject options = Make.Obj("MenuOptions", menu, -300f, 200f);
+		GameObject option = Make.Text("Exemptions", options, "exempt rules").gameObject;
+		GameObject lines = Make.Obj("Lines", option);
+		for (int i = 0; i < 2; i++) {	// the top line stays, the bottom one moves down to open the content
+			GameObject line = Make.Sprite("Line" + i, lines, "dividerLine").gameObject;
+			Make.Add<Move>(line).Set("duration", 0.16f);
+			Make.Add<Scale>(line).Set("duration", 0.16f);
+			Make.Add<DividerLine>(line).Set("activeOffset", i == 0 ? 0f : -160f);
+		}
+		GameObject content = Make.Obj("Content", option, 300f, -80f);
+		GameObject carousel = Make.Obj("FancyCarousel", content);
+		GameObject items = Make.Obj("CarouselItems", carousel);
+		for (int i = 0; i < 7; i++) {	// the middle one (3) is the active item; FancyCarousel wraps them at ±1118
+			GameObject item = Make.Obj("Item" + i, items, -838.5f + 279.5f * i, 0f);
+			Make.Add<Transition>(Make.Text("Text", item).gameObject);
+			GameObject image = Make.Obj("Image", item, 0f, 60f);
+			Make.Sprite("BackgroundSprite", image);
+			Make.Add<tk2dSpriteAnimator>(Make.Sprite("ForegroundSprite", image).gameObject);
+			GameObject strike = Make.Sprite("Strikethrough", item, "strikethrough").gameObject;
+			Make.Add<Scale>(strike).Set("duration", 0.16f);
+			Make.Add<Strikethrough>(strike);
+			Make.Add<Move>(item).Set("duration", 0.16f);
+			Make.Add<ExemptionCarouselItem>(item);
+		}
+		Make.Add<FancyCarousel>(carousel).Set("playerSounds", sounds);	// marks a select before its option undoes a refused one
+		Make.Add<RuleCarouselMenuOption>(option).Set("playerSounds", sounds);
+		MainMenuScene.FinishOptions(options, -60f, transition: false).Set("playerSounds", sounds);
+		Make.Add<Menu>(menu).Set("isActive", true).Set("playerSounds", sounds);	// active from the start: its one option focused
 	}
 }

@@ -186,4 +186,43 @@ public class ScreensTests {
 		Assert.NotNull(GameObject.Find("QuitMessage/PromptText"));
 		Play.NoErrors();
 	}
+
+	// The carousel's middle item, the one a select acts on, and how far its strikethrough is drawn.
+	static ExemptionCarouselItem Middle() {
+		return System.Array.Find(Object.FindObjectsOfType<ExemptionCarouselItem>(), i => Mathf.Abs(i.transform.position.x) < 1f);
+	}
+
+	static float Struck() {
+		return Middle().transform.Find("Strikethrough").localScale.x;
+	}
+
+	[Fact]
+	public void ExemptionCarouselExemptsTheMiddleRuleTakesItBackAndRefusesTheLastOfAMandatoryGroup() {
+		Screens.Register();
+		Play.Start(Screens.Exemptions);
+		Play.Wait(1f);	// the option is focused: its lines part and the carousel shows
+		RuleManager rules = RuleManager.Instance;
+		Assert.Equal("deadly bullet", Middle().Text);
+		Assert.Equal(0f, Struck());
+
+		Play.Key(KeyCode.E);
+		Play.Wait(0.3f);
+		Assert.True(rules.IsRuleExempt("deadly bullet"));
+		Assert.Equal(1f, Struck());
+		Play.Key(KeyCode.E);	// selected again: taken back
+		Play.Wait(0.3f);
+		Assert.False(rules.IsRuleExempt("deadly bullet"));
+		Assert.Equal(0f, Struck());
+
+		Play.Key(KeyCode.E);
+		Play.Key(KeyCode.D);	// on to the other bullet rule: the last of its group can't be exempt as well
+		Play.Wait(0.3f);
+		Assert.Equal("bounce bullet", Middle().Text);
+		Play.Key(KeyCode.E);
+		Play.Wait(0.3f);
+		Assert.False(rules.IsRuleExempt("bounce bullet"));
+		Assert.Equal(0f, Struck());
+		Assert.True(rules.IsRuleExempt("deadly bullet"));
+		Play.NoErrors();
+	}
 }
