@@ -200,6 +200,12 @@ public class EffectsTests {
 		SpriteRenderer[] backgrounds = GameObject.Find("Game/Backgrounds").GetComponentsInChildren<SpriteRenderer>();
 		Assert.Equal(new[] { 1f, 0f, 0f }, backgrounds.Select(bg => bg.color.a).ToArray());
 		Assert.InRange(GameObject.Find("Game/Backgrounds/BackgroundShapes").GetComponentsInChildren<BackgroundShape>().Length, 4, 12);
+		// the round ends with three ships down; in the next the four are back and two thrusting slow time as in the first
+		Play.Wait(1.5f);
+		Input.SetKey(KeyCode.W, true);
+		Input.SetKey(KeyCode.I, true);
+		Play.Wait(0.7f);
+		Assert.Equal(0.75f, Time.timeScale);
 		Match.NoErrors();
 	}
 	[Fact]

@@ -48,10 +48,12 @@ public class SloMoManager : MonoBehaviour
 	{
 		PlayerThrust pt = player.GetComponentInChildren<PlayerThrust>();
 		PlayerDeath pd = player.GetComponentInChildren<PlayerDeath>();
+		PlayerSpawn ps = player.GetComponentInChildren<PlayerSpawn>();
 		
 		pt.OnSpecificThrustStart += AddThrustingPlayer;
 		pt.OnSpecificThrustStop += RemoveThrustingPlayer;
 		pd.OnSpecificPlayerDeath += HandlePlayerDeath;
+		ps.OnPlayerSpawn += HandlePlayerSpawn;
 
 		this.players.Add(player);
 	}
@@ -60,10 +62,12 @@ public class SloMoManager : MonoBehaviour
 	{
 		PlayerThrust pt = player.GetComponentInChildren<PlayerThrust>();
 		PlayerDeath pd = player.GetComponentInChildren<PlayerDeath>();
+		PlayerSpawn ps = player.GetComponentInChildren<PlayerSpawn>();
 		
 		pt.OnSpecificThrustStart -= AddThrustingPlayer;
 		pt.OnSpecificThrustStop -= RemoveThrustingPlayer;
 		pd.OnSpecificPlayerDeath -= HandlePlayerDeath;
+		ps.OnPlayerSpawn -= HandlePlayerSpawn;
 		
 		this.players.Remove(player);
 	}
@@ -96,6 +100,14 @@ public class SloMoManager : MonoBehaviour
 		this.deadPlayers++;
 		
 		RemoveThrustingPlayer(player);
+	}
+	
+	private void HandlePlayerSpawn()
+	{
+		if(this.deadPlayers > 0)
+		{
+			this.deadPlayers--;
+		}
 	}
 	
 	private void CalculateTargetTimeScale()
