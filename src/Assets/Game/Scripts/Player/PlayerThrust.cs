@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class PlayerThrust : MonoBehaviour 
 {
@@ -58,6 +59,7 @@ public class PlayerThrust : MonoBehaviour
 	
 	private float stickyLineMod = 1;
 	private int numStickyLines = 0;
+	private List<StickyLineDot> stickyLineDots = new List<StickyLineDot>();
 	
 	
 	private void Awake()
@@ -589,12 +591,14 @@ public class PlayerThrust : MonoBehaviour
 			StartCoroutine("DecreaseStickyLineMod");
 		}
 		dot.OnDisconnect += HandleStickyLineDisconnect;
+		stickyLineDots.Add(dot);
 	}
 	
 	public void ExitStickyLine(StickyLineDot dot)
 	{
 		// Start increasing
 		dot.OnDisconnect -= HandleStickyLineDisconnect;
+		stickyLineDots.Remove(dot);
 		if (--numStickyLines == 0) {
 			StopCoroutine("DecreaseStickyLineMod");
 			stickyLineMod = increasedStickyLineMod;
@@ -610,6 +614,10 @@ public class PlayerThrust : MonoBehaviour
 	public void ResetStickyLine()
 	{
 		numStickyLines = 0;
+		foreach (StickyLineDot stickyDot in stickyLineDots) {
+			stickyDot.OnDisconnect -= HandleStickyLineDisconnect;
+		}
+		stickyLineDots.Clear();
 		StopCoroutine("DecreaseStickyLineMod");
 		StopCoroutine("ResetStickyLineMod");
 		stickyLineMod = originalStickyLineMod;
