@@ -205,6 +205,14 @@ public class MatchRulesTests {
 		Place(1, -430f, 300f, 0f);
 		Play.Wait(0.5f);
 		Assert.True((float)Body(1).GetComponent<PlayerThrust>().Get("stickyLineMod") < 1f);
+		// A shot through the line flies at a quarter of its speed while in it.
+		float speed = Bullets().Single().GetComponent<Rigidbody2D>().velocity.magnitude;
+		Place(1, -430f, 200f, 0f);
+		Play.Key(KeyCode.Y);
+		Play.Wait(0.3f);
+		Bullet crossing = Bullets().Single(b => b.transform.position.x < 0f);
+		Assert.InRange(crossing.transform.position.y, 280f, 320f);
+		Assert.Equal(speed / 4f, crossing.GetComponent<Rigidbody2D>().velocity.magnitude, 0.01f);
 		Play.NoErrors();
 	}
 

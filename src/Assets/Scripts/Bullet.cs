@@ -132,7 +132,7 @@ public class Bullet : MonoBehaviour, IPoolableObject {
     }
 
     void ApplyMovement(float deltaTime) {
-        rbody.velocity = UpdateVelocity(direction) * speedMod;
+        rbody.velocity = UpdateVelocity(direction);
     }
 
     public Vector2 UpdateVelocity(Vector2 dir) {
