@@ -151,6 +151,7 @@ public class CarouselItem : MonoBehaviour
 			int spriteId = sprite.GetSpriteIdByName(str);
 			if(spriteId != -1)
 			{
+				t.gameObject.SetActive(true);
 				sprite.SetSprite(spriteId);
 			}
 			else
