@@ -116,7 +116,7 @@ public class FancyCarousel : Carousel
 					if(carouselItems[i].Text == m.MessageValue)
 					{
 						carouselItems[i].Select();
-						carouselItems[i].CurrentItemRef.isSelected = !carouselItems[i].CurrentItemRef.isSelected;
+						carouselItems[i].CurrentItemRef.isSelected = carouselItems[i].IsSelected;
 					}
 				}
 			}
@@ -216,7 +216,7 @@ public class FancyCarousel : Carousel
 		{
 			for(int i = 0; i < items.Count; ++i)
 			{
-				if(items[i] == items[currentItemIndex])
+				if(i == currentItemIndex)
 				{
 					items[i].isSelected = !items[i].isSelected;
 				}
