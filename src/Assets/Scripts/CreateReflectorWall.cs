@@ -215,7 +215,8 @@ public class CreateReflectorWall : MonoBehaviour
 			reflector.OnReflectorWallDepleted -= HandleLifebarDepleted;
 			reflector.OnReflectorWallDepleted += HandleLifebarDepleted;
 			
-			gameState.CurrentGameMode.OnRoundOver += reflector.ForceDespawn;
+			if (gameState != null && gameState.CurrentGameMode != null)
+				gameState.CurrentGameMode.OnRoundOver += reflector.ForceDespawn;
 		}
 	}
 	
@@ -237,7 +238,8 @@ public class CreateReflectorWall : MonoBehaviour
 		wall.OnSuccessfulSpawn -= HandleSpawnSuccess;
 		wall.OnCancelledSpawn -= HandleSpawnCancel;
 		
-		gameState.CurrentGameMode.OnRoundOver -= wall.ForceDespawn;
+		if (gameState != null && gameState.CurrentGameMode != null)
+			gameState.CurrentGameMode.OnRoundOver -= wall.ForceDespawn;
 	}
 	
 	void HandleLifebarTransition(ReflectorWall wall)
