@@ -321,6 +321,6 @@ public class ThrustEffect : MonoBehaviour
 
     public bool IsActive
     {
-        get { return state == ThrustState.Active || state == ThrustState.Inactive; }
+        get { return state == ThrustState.Active || state == ThrustState.Starting; }
     }
 }
