@@ -19,7 +19,7 @@ public class GameModeInfinite : GameMode
         base.HandlePlayerDeath();
 
         //No need to wait for a readjust; Both players are immediately granted ties here
-        if (numLivePlayers <= 1) {
+        if (numLivePlayers <= 1 && state != State.RoundEnd) {
             state = State.RoundEnd;
             NotifyRoundTied();
         }
