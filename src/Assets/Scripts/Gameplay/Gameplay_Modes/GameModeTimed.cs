@@ -65,7 +65,7 @@ public class GameModeTimed : GameMode
         {
             if (numLivePlayers <= 0)
             {
-                StopCoroutine("GracePeriodCountdown");
+                yield break;
             }
 
             yield return null;
