@@ -85,6 +85,7 @@ public class SyncShoot : MonoBehaviour
 			{
 				if(shootScripts[i].gameObject.activeInHierarchy)
 				{
+					shootScripts[i].OnShotStarted -= Shoot;
 					shootScripts[i].OnShotStarted += Shoot;
 				}
 			}
@@ -155,7 +156,9 @@ public class SyncShoot : MonoBehaviour
 		{
 			if(shootScripts[i].gameObject.activeInHierarchy)
 			{
-				shootScript.OnShotStarted += shootScripts[i].GetComponent<SyncShoot>().Shoot;
+				SyncShoot other = shootScripts[i].GetComponent<SyncShoot>();
+				shootScript.OnShotStarted -= other.Shoot;
+				shootScript.OnShotStarted += other.Shoot;
 			}
 		}
 	}
