@@ -412,6 +412,20 @@ public class LobbyTests {
 		Play.Key(KeyCode.R);
 		Play.Wait(2.7f);
 		Assert.Equal("2", Text("Lobby/LobbyTimer/Countdown"));
+
+		// Locked in again, then back to the lobby's prompt before the countdown starts: it doesn't start for the one left.
+		Play.Key(KeyCode.R);
+		Play.Wait(1f);
+		Play.Key(KeyCode.Y);
+		Play.Wait(0.65f);
+		Play.Key(KeyCode.R);
+		Play.Wait(0.4f);
+		Play.Key(KeyCode.R);
+		Play.Wait(0.1f);
+		Play.Key(KeyCode.R);
+		Play.Wait(3f);
+		Assert.Equal(1, Singleton<GameData>.Instance.NumPlayers);
+		Assert.Equal("3", Text("Lobby/LobbyTimer/Countdown"));
 		Play.NoErrors();
 	}
 }

@@ -118,6 +118,7 @@ public class LobbyTimer : MonoBehaviour {
 				StartCoroutine("StartTimer");
 			}
 		} else {
+			StopCoroutine("StartTimer");
 			HideTimers();
 			timer.StopTimer();
 			StartCoroutine("ResetTimer");
