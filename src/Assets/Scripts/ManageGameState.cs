@@ -81,7 +81,7 @@ public class ManageGameState : MonoBehaviour {
 
 		sectorBag = new BagRandomizer<int>( unlockManager.GetNumberOfSectorUnlocks() + 24);
 		foreach(KeyValuePair<int, double> kvp in C.SectorFrequncies) {
-			int amount = (int)kvp.Value * 12;
+			int amount = (int)(kvp.Value * 12);
 			sectorBag.Add(kvp.Key, amount);
 		}
 			
@@ -569,6 +569,9 @@ public class ManageGameState : MonoBehaviour {
 		get {
 			if(prevMode == C.GameMode.None) {
 				return null;
+			}
+			if(prevMode == C.GameMode.Infinite) {
+				return GetComponent<GameModeInfinite>();
 			}
 			return gameModes[(int)prevMode];
 		}
