@@ -91,6 +91,10 @@ public abstract class MenuOption : ListenerBehaviour
 		else
 		{
 			inputDevice = deviceMgr.GetDevice( playerId );
+			if( inputDevice == null )
+			{
+				return;
+			}
 			if( inputDevice.DeviceClass == InputDeviceClass.Keyboard )
 			{
 				PlayerActions actionSet = Singleton<PlayerConfigManager>.Instance.GetActionSet( playerId );
