@@ -1184,7 +1184,7 @@ public class RuleManager : Singleton<RuleManager>
     {
         float neededDangerReduction = totalDanger - MaxDanger;
 
-        while (neededDangerReduction > 0)
+        while (neededDangerReduction > 0 && HasDroppableRule(ruleset, currentDanger, currentDangerMod))
         {
             int seed = UnityEngine.Random.Range(0, ruleset.Count);
             RuleData choice = ruleset[seed];
@@ -1233,6 +1233,23 @@ public class RuleManager : Singleton<RuleManager>
                 }
             }
         }
+    }
+
+    private bool HasDroppableRule(List<RuleData> ruleset, float currentDanger, float currentDangerMod)
+    {
+        for (int i = 0; i < ruleset.Count; i++)
+        {
+            RuleData r = ruleset[i];
+            if (r.Danger > 0.0f || r.DangerMod > 1.0f)
+            {
+                float mod = currentDangerMod;
+                if (r.DangerMod > 1.0f)
+                    mod -= r.DangerMod;
+                if ((currentDanger - r.Danger) * mod >= MinDanger)
+                    return true;
+            }
+        }
+        return false;
     }
 
 	public bool HasValidCustomRuleset()
@@ -1287,7 +1304,7 @@ public class RuleManager : Singleton<RuleManager>
 								lastImpossibleRuleset = impossibleRulesetData;
 							}
 							
-                            isValid = exceptionFound;
+                            isValid = isValid && exceptionFound;
 							
                             break;
                         }
