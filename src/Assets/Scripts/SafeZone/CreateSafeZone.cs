@@ -23,6 +23,8 @@ public class CreateSafeZone : MonoBehaviour {
 	private void SpawnSafeZone()
 	{
 		SafeZone safeZone = this.safeZonePool.GetFreeSafeZone();
+		if (safeZone == null)
+			return;
 		//Give them a reference to this empty so they can set in and out tracks and destroy themselves when that player is destroyed
 		safeZone.Player = transform.parent.gameObject;
 		safeZone.Spawn();
