@@ -44,9 +44,11 @@ public class DismissSuddenDeath : MonoBehaviour {
 	private void RefreshEventSubscriptions() {
 		if (gameState.PrevMode != null) {
 			gameState.PrevMode.OnMatchEnding -= DismissMessage;
+			gameState.PrevMode.OnEarlyMatchEnding -= DismissMessage;
 		}
 		if (gameState.CurrentGameMode != null) {
 			gameState.CurrentGameMode.OnMatchEnding += DismissMessage;
+			gameState.CurrentGameMode.OnEarlyMatchEnding += DismissMessage;
 		}
 	}
 	
