@@ -123,6 +123,7 @@ public class DividerLine : ListenerBehaviour
             }
             else if (scaleScript != null)
             {
+                scaleScript.OnScaleFinish -= DividerScaledIn;
                 scaleScript.OnScaleFinish += DividerExited;
                 scaleScript.TargetScale = hiddenScale;
                 scaleScript.Activate();
