@@ -545,7 +545,7 @@ public class PanelManager : ListenerBehaviour {
 	}
 
 	private void FinishTransition () {
-		if (currentPanelState == nextPanelState) {
+		if (currentPanelState == nextPanelState && state != State.Transitioning) {
 			return;
 		}
 
