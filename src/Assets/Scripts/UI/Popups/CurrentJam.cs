@@ -114,6 +114,9 @@ public class CurrentJam : MonoBehaviour {
 	}
 
 	private void RefreshAsterisk() {
+		if (this.asterisk == null) {
+			return;
+		}
 		Bounds b = this.text.GetEstimatedMeshBoundsForString(this.text.text);
 		this.asterisk.localPosition = new Vector3(b.extents.x + 20f, this.asterisk.localPosition.y, this.asterisk.localPosition.z);
 		switch (this.jamType) {
