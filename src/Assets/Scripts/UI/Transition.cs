@@ -49,7 +49,7 @@ public class Transition : MonoBehaviour
         get { return onscreenPosition; }
         set { 
             onscreenPosition = value;
-            worldOnscreenPosition = transform.TransformPoint(onscreenPosition); 
+            worldOnscreenPosition = transform.parent != null ? (Vector2)transform.parent.TransformPoint(onscreenPosition) : onscreenPosition; 
         }
     }
 
@@ -59,7 +59,7 @@ public class Transition : MonoBehaviour
         set 
         {
             worldOnscreenPosition = value;
-            onscreenPosition = transform.InverseTransformPoint(worldOnscreenPosition);
+            onscreenPosition = transform.parent != null ? (Vector2)transform.parent.InverseTransformPoint(worldOnscreenPosition) : worldOnscreenPosition;
         }
     }
     
@@ -354,7 +354,7 @@ public class Transition : MonoBehaviour
             moveScript.Activate();
         }
         
-        if (scaleScript != null && scaleScript.duration > 0)
+        if (scaleScript != null && scaleDuration > 0)
         {
             scaleScript.OnScaleFinish += ScaledOut;
             scaleScript.EaseType = scaleOutEaseType;
