@@ -358,7 +358,7 @@ public class TransitionManager : MonoBehaviour
         }
 		
         // if all transitions become complete, send message back up the stack to parent if no timer delay
-        if (IsTransitionComplete())
+        if (state != TransitionState.Idle && IsTransitionComplete())
         {
             if (OnComplete != null)
             {
@@ -370,7 +370,7 @@ public class TransitionManager : MonoBehaviour
             }
             state = TransitionState.Idle;
         }
-        else
+        else if (state != TransitionState.Idle)
         {
             state = TransitionState.Entering;
         }
@@ -427,7 +427,7 @@ public class TransitionManager : MonoBehaviour
                 }
             }
         }
-        if (IsTransitionComplete())
+        if (state != TransitionState.Idle && IsTransitionComplete())
         {
             if (OnComplete != null)
             {
