@@ -50,6 +50,7 @@ public class ShowAppliedRules : ListenerBehaviour {
         for (int i = 0; i < rc; i++) {
             ruleIcons [i].Anim = rules [i].Icon;
             ruleIcons [i].Text = rules [i].Name;
+            ruleIcons [i].gameObject.SetActive (true);
         }
 
         //Clean out the spares
