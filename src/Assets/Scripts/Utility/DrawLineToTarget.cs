@@ -37,7 +37,7 @@ public class DrawLineToTarget : MonoBehaviour {
 		if(this.isHidden) {
 			this.line.SetVertexCount(0);
 			this.line.enabled = false;
-		} else if(this.target == null || !this.target.activeInHierarchy || (this.target.transform.childCount > 0 && ((this.target.GetComponentInChildren<PlayerGhost>() != null && this.target.GetComponentInChildren<PlayerGhost>().IsActive) || (this.target.GetComponentsInChildren<MeshRenderer>() != null && !this.target.GetComponentInChildren<MeshRenderer>().enabled)))) {
+		} else if(this.target == null || !this.target.activeInHierarchy || (this.target.transform.childCount > 0 && ((this.target.GetComponentInChildren<PlayerGhost>() != null && this.target.GetComponentInChildren<PlayerGhost>().IsActive) || (this.target.GetComponentInChildren<MeshRenderer>() != null && !this.target.GetComponentInChildren<MeshRenderer>().enabled)))) {
 			this.line.SetVertexCount(0);
 			this.line.enabled = false;
 		} else if(!this.transform.parent.GetComponentInChildren<MeshRenderer>().enabled) {
