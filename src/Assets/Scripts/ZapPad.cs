@@ -46,6 +46,7 @@ public class ZapPad : MonoBehaviour {
 			}
 		}
 
+		lightPit.SetActive(false);
 		isZapping = false;
 		Release();
 	}
