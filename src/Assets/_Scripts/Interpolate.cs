@@ -425,10 +425,10 @@ public class Interpolate
 		tCurrent = tCurrentContinual / (tTotal * 0.5f );
 		
 		if ( tCurrent < 1f ){
-			tRet = change * 0.5f * UnityEngine.Mathf.Pow( 2, 1f * (tCurrent-1f) ) + v;
+			tRet = change * 0.5f * UnityEngine.Mathf.Pow( 2, 10f * (tCurrent-1f) ) + v;
 		}else{
 			tCurrent -= 1f;
-			tRet = change * 0.5f * ( -UnityEngine.Mathf.Pow( 2, -1 * tCurrent ) + 2 ) + v;
+			tRet = change * 0.5f * ( -UnityEngine.Mathf.Pow( 2, -10 * tCurrent ) + 2 ) + v;
 		}
 
 		return tRet;
