@@ -85,7 +85,7 @@ public class AdjustTransformForActivePlayers : MonoBehaviour {
 				tk2dSprite sprite = sprites[i];
 				float currentValue = sprite.GetBounds().size.x / sprite.scale.x;
 				float width = sprite.GetBounds().size.x;
-				float targetX = -720.0f + width / currentValue + sprite.GetBounds().size.x * index;
+				float targetX = -720.0f + width / 2.0f + sprite.GetBounds().size.x * index;
 				++index;
 				children[i].localPosition = new Vector3(targetX, children[i].localPosition.y, children[i].localPosition.z);
 			}
@@ -104,7 +104,7 @@ public class AdjustTransformForActivePlayers : MonoBehaviour {
 				tk2dSprite sprite = sprites[i];
 				float currentValue = sprite.GetBounds().size.x / sprite.scale.x;
 				float width = 1440.0f / GameData.Instance.NumPlayers;
-				targetX[i] = -720.0f + width / currentValue + width * index++;
+				targetX[i] = -720.0f + width / 2.0f + width * index++;
 			}
 		}
 
