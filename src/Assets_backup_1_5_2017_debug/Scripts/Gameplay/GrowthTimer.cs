@@ -44,10 +44,6 @@ public class GrowthTimer : MonoBehaviour {
 	}
 
 	private void OnDisable() {
-		if (!gameObject.activeInHierarchy) {
-			return;
-		}
-
 		for (int i = 0; i < shootScripts.Length; i++) {
 			shootScripts[i].OnShoot -= Activate;
 			shootScripts[i].OnSyncMasterShoot -= Activate;
