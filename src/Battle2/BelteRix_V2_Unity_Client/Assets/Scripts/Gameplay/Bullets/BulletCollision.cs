@@ -404,6 +404,7 @@ public class BulletCollision : MonoBehaviour
 
         bullet.Deactivate();
         elapsed = 0;
+        counterElapsed = 0;
         collisionProcessed = false;
     }
 
