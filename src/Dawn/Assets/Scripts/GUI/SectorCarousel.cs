@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using InControl;
 
@@ -17,6 +18,9 @@ public class SectorCarousel : ImageCarousel
     const int ItemOffset = 2;
 
     private SectorManager sectorManager;
+
+    // Sector number of each sector item, in carousel order.
+    private List<int> itemSectorNumbers = new List<int>();
 
     // Secret select flags
     private bool secretSelect;
@@ -69,6 +73,7 @@ public class SectorCarousel : ImageCarousel
             newItemRef.foregroundSprite = sectorData.Icon;
             newItemRef.text = sectorData.Name;
             
+            itemSectorNumbers.Add(i);
             AddItem(newItemRef);
         }
     }
@@ -209,7 +214,7 @@ public class SectorCarousel : ImageCarousel
         else
         {
             Singleton<GameData>.Instance.RandomizedSector = false;
-            Singleton<GameData>.Instance.SectorNumber = activeItemIndex - 1;
+            Singleton<GameData>.Instance.SectorNumber = itemSectorNumbers[activeItemIndex - 1];
         }
 
         switch (Singleton<GameData>.Instance.GameType)
@@ -249,7 +254,7 @@ public class SectorCarousel : ImageCarousel
         }
         
         Singleton<GameData>.Instance.RandomizedSector = false;
-        Singleton<GameData>.Instance.SectorNumber = activeItemIndex - 1;
+        Singleton<GameData>.Instance.SectorNumber = itemSectorNumbers[activeItemIndex - 1];
         
         if (OnSecretSelect != null)
         {
