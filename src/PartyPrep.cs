@@ -90,6 +90,7 @@ public class PartyPrep : InGameMenu
 	/// </summary>
 	private void QueueBoxBreaks()
 	{	
+		this.partyBoxManager.OnActiveGroupShown -= QueueBoxBreaks;
 		StartCoroutine("StartBoxBreaks");
 	}
 	
