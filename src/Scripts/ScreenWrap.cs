@@ -299,6 +299,10 @@ public class ScreenWrap : MonoBehaviour
     }
     private void DisableDummyCollision()
     {
+        if (dummyPlayers == null)
+        {
+            return;
+        }
         for (int i = 0; i < dummyPlayers.Length; i++)
         {
             dummyPlayers[i].GetComponent<DummyCollision>().enabled = false;
