@@ -23,7 +23,7 @@ public class AutoScroll : MonoBehaviour {
     }
 
     public void Reset() {
-        Vector3 offset = transform.position;
+        Vector3 offset = transform.position - startPos;
         this.transform.position = startPos;
 
 		if(transitions != null) {
