@@ -356,7 +356,7 @@ public class PlayerInput : MonoBehaviour
             OptionArg[] options = null;
             if (Singleton<UnlockManager>.Instance.GetNumberOfSectorUnlocks() > 0)
             {
-                if (device.DeviceClass == InputDeviceClass.Keyboard)
+                if (device == null || device.DeviceClass == InputDeviceClass.Keyboard)
                 {
                     options = new OptionArg[] { option1, option3, option4, option5 };
                 }
@@ -367,7 +367,7 @@ public class PlayerInput : MonoBehaviour
             }
             else
             {
-                if (device.DeviceClass == InputDeviceClass.Keyboard)
+                if (device == null || device.DeviceClass == InputDeviceClass.Keyboard)
                 {
                     options = new OptionArg[] { option1, option3, option5 };
                 }
