@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-7: the rules in a match — per-match application, ship rules, spawned rules, walls and stage rules, Betty, and
+// The rules in a match — per-match application, ship rules, spawned rules, walls and stage rules, Betty, and
 // the test bed. Most mechanics run on the test bed (GameScene with Testbed on Game, infinite rounds, rules from its flags).
 public class MatchRulesTests {
 	// The host's test bed on the given sector and stage with the given flags.

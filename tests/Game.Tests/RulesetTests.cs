@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 1: the rulesets RuleManager hands out (Data/rules), as the menus and ManageGameState ask for them.
+// The rulesets RuleManager hands out (Data/rules), as the menus and ManageGameState ask for them.
 public class RulesetTests {
 	static readonly string[] Core = { "zoom walls", "holes", "sync shot", "stealth" };
 	static readonly string[] Locked = { "adrenaline shots", "clones", "reflectors", "sticky lines", "reverse thrust", "variable speed bullets" };
