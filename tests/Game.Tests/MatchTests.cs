@@ -118,6 +118,7 @@ public class MatchTests {
 		Play.Wait(4f);
 		Assert.Equal(0, GameData.Instance.Winner);
 		Assert.Equal("EndMatch", Match.StateName);
+		Assert.False(GameObject.Find("Game").GetComponent<GameModeStandard>().HasRoundStarted);
 		Assert.True(GameObject.Find("Game/InGameMenus/MatchResults").activeSelf);
 		Assert.Equal(1, GameData.Instance.MatchesPlayed);
 		Play.Key(KeyCode.Y);
@@ -310,6 +311,7 @@ public class MatchTests {
 		Assert.Equal(1, GameData.Instance.PanelSelected);
 		Assert.False(PauseManager.Instance.Paused);
 		Assert.Equal("MatchInit", Match.StateName);
+		Assert.False(GameObject.Find("Game").GetComponent<GameModeStandard>().HasRoundStarted);
 		Assert.Equal("sync thrust", Match.Text("Game/InGameMenus/MatchIntro/AppliedRules/RuleIcon0/Text").text);
 
 		Match.ToRunning();

@@ -69,7 +69,12 @@ public class SloMoManager : MonoBehaviour
 		pd.OnSpecificPlayerDeath -= HandlePlayerDeath;
 		ps.OnPlayerSpawn -= HandlePlayerSpawn;
 		
+		if(!pd.GetComponent<Renderer>().enabled && this.deadPlayers > 0)
+		{
+			this.deadPlayers--;
+		}
 		this.players.Remove(player);
+		RemoveThrustingPlayer(player);
 	}
 	
 	private void AddThrustingPlayer(GameObject player)

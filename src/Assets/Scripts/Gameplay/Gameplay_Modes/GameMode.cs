@@ -195,8 +195,8 @@ public abstract class GameMode : MonoBehaviour
     //-------------------
     public void EndMatchEarly()
     {
-        state = State.None;
         CleanupRound();
+        state = State.None;
 
         if (OnEarlyMatchEnding != null) { OnEarlyMatchEnding(); }
     }
@@ -205,8 +205,8 @@ public abstract class GameMode : MonoBehaviour
     //-------------------
     protected virtual void EndMatch()
     {
-        state = State.None;
         CleanupRound();
+        state = State.None;
         gameData.LockPlayerRanks();
 
         if(OnMatchOver != null){ OnMatchOver(); }
